@@ -1,0 +1,18 @@
+using GooglePlayGames.Native;
+using GooglePlayGames.Native.PInvoke;
+
+namespace Com.Google.Android.Gms.Games.Stats
+{
+	public interface Stats
+	{
+		Com.Google.Android.Gms.Common.Api.PendingResult<Stats_LoadPlayerStatsResultObject> loadPlayerStats(Com.Google.Android.Gms.Common.Api.GoogleApiClient arg_GoogleApiClient_1, bool arg_bool_2);
+	}
+
+	/// <summary>
+	/// The result of loadPlayerStats. Along with its status, it carries the player's stats.
+	/// </summary>
+	public interface Stats_LoadPlayerStatsResult : Com.Google.Android.Gms.Common.Api.Result
+	{
+		PlayerStats getPlayerStats();
+	}
+}
