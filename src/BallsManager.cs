@@ -422,6 +422,14 @@ public class BallsManager : MonoBehaviour {
         return create(spawnPosition, colour, null, null, canTriggerScore, false);
     }
 
+    /// <summary>
+    /// A level's balls are placed, not shot, so they cannot trigger score.
+    /// </summary>
+    public GameObject create( Vector3 spawnPosition, BallColour colour )
+    {
+        return create(spawnPosition, colour, null, null, false, false);
+    }
+
    public GameObject createPowerup( Vector3 spawnPosition, BallColour powerupColour, BallColour ballColour1, BallColour ballColour2)
     {
         return create(spawnPosition, powerupColour, ballColour1, ballColour2, true, false);
