@@ -70,6 +70,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < live.Count; j++)
                 {
                     Collider a = live[i], b = live[j];
+                    if (!a.Live || !b.Live) continue;
                     if (a.gameObject == b.gameObject || (a.GetComponent<Rigidbody>() == null && b.GetComponent<Rigidbody>() == null)) continue;
                     bool overlap = Overlap(a, b);
                     bool was = touching.Contains((a, b));
