@@ -89,7 +89,7 @@ public static class Program
     /// <summary>The Nth active object of that name (a clone answers to its prefab's name too).</summary>
     public static GameObject Find(string name, int n)
     {
-        GameObject found = Engine.Roots.SelectMany(r => Tree(r)).Where(g => g.name == name || g.name == name + "(Clone)").Skip(n - 1).FirstOrDefault();
+        GameObject found = Engine.Roots.SelectMany(r => Tree(r)).Where(g => (g.name == name || g.name == name + "(Clone)") && Shown(g)).Skip(n - 1).FirstOrDefault();
         if (found == null) throw new ArgumentException("no active object " + name + " " + n);
         return found;
     }
@@ -98,7 +98,18 @@ public static class Program
     {
         GameObject target = Find(name, n);
         foreach (IPointerClickHandler handler in target.GetComponents<IPointerClickHandler>())
-            handler.OnPointerClick(new PointerEventData());
+        {
+            try { handler.OnPointerClick(new PointerEventData()); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
+    }
+
+    // not on a hidden canvas
+    static bool Shown(GameObject go)
+    {
+        for (Transform t = go.transform; t != null; t = t.parent)
+            if (t.gameObject.GetComponent<Canvas>() != null && !t.gameObject.GetComponent<Canvas>().enabled) return false;
+        return true;
     }
 
     static IEnumerable<GameObject> Tree(GameObject go)
@@ -138,9 +149,11 @@ public static class Program
             Toggle toggle = child.GetComponent<Toggle>();
             Slider slider = child.GetComponent<Slider>();
             Text text = child.GetComponent<Text>();
+            Image image = child.GetComponent<Image>();
             if (button != null) Console.WriteLine(indent + "button " + child.name + (button.interactable && button.enabled ? "" : " (disabled)"));
             else if (toggle != null) Console.WriteLine(indent + "toggle " + child.name + (toggle.isOn ? " on" : " off"));
             else if (slider != null) Console.WriteLine(indent + "slider " + child.name + " " + slider.value.ToString("0.##", CultureInfo.InvariantCulture));
+            else if (image != null && image.enabled && child.transform.childCount == 0) Console.WriteLine(indent + "image " + child.name + (image.color.Equals(Color.yellow) ? " yellow" : ""));
             else if (text != null && text.enabled && text.text.Length > 0) Console.WriteLine(indent + "text " + child.name + ": " + text.text.Replace(Environment.NewLine, " / "));
             ShowWidgets(child, button != null ? indent + "  " : indent);
         }

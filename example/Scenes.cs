@@ -164,7 +164,7 @@ public static class Scenes
             escape.winningMenuCanvas = menuManager.winningCanvas;
             escape.gameoverMenuCanvas = menuManager.gameoverCanvas;
             escape.powerupMenuCanvas = shop.powerupCanvas;
-            Canvas settings = NewCanvas("Settings", null, false);
+            Canvas settings = NewCanvas("SettingsMenu", null, false);
             qualityToggle = NewToggle("LowQuality", settings.gameObject, null);
             batteryToggle = NewToggle("BatterySaver", settings.gameObject, null);
             tiltToggle = NewToggle("CameraTilt", settings.gameObject, null);
@@ -213,7 +213,7 @@ public static class Scenes
         mainMenu.levelMenuHorizontalPanelPrefab = prefabs.levelRow;
         mainMenu.levelMenuItemPrefab = prefabs.levelItem;
 
-        mainMenu.settingMenuCanvas = NewCanvas("Settings", ui, false);
+        mainMenu.settingMenuCanvas = NewCanvas("SettingsMenu", ui, false);
         GameObject settings = mainMenu.settingMenuCanvas.gameObject;
         AudioMixerControl mixerControl = settings.AddComponent<AudioMixerControl>();
         mixerControl.mixer = Resources.Load("MasterMixer") as AudioMixer;
@@ -274,7 +274,8 @@ public static class Scenes
 
     static GameObject Star(string name, GameObject parent, GameObject panel, int number)
     {
-        GameObject star = Child(name, parent);
+        GameObject star = Ui(name, parent);
+        star.AddComponent<Image>();
         star.AddComponent<Animator>();
         star.AddComponent<ParticleSystem>();
         StarAnimator animator = star.AddComponent<StarAnimator>();
@@ -316,7 +317,7 @@ public static class Scenes
 
     static TutorialManager MakeTutorial()
     {
-        GameObject obj = new GameObject("Tutorial");
+        GameObject obj = new GameObject("TutorialUI");
         TutorialManager tutorial = obj.AddComponent<TutorialManager>();
         tutorial.tutorialCanvas = NewCanvas("TutorialCanvas", obj, true);
         GameObject canvas = tutorial.tutorialCanvas.gameObject;

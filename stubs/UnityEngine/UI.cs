@@ -1,5 +1,6 @@
 // Stand-in for Unity's UI system (UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.Events):
 // widgets keep their state; a pointer click reaches every IPointerClickHandler of the object.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -16,7 +17,12 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { foreach (UnityAction a in listeners.ToList()) a(); }
-        object ICopyable.Copy() { UnityEvent e = (UnityEvent)MemberwiseClone(); e.listeners = listeners.ToList(); return e; }
+        object ICopyable.Copy(Func<object, object> remap) { UnityEvent e = (UnityEvent)MemberwiseClone(); e.listeners = listeners.Select(l => Rebind(l, remap)).ToList(); return e; }
+        internal static T Rebind<T>(T listener, Func<object, object> remap) where T : Delegate
+        {
+            object target = remap(listener.Target);
+            return target == listener.Target ? listener : (T)Delegate.CreateDelegate(typeof(T), target, listener.Method);
+        }
     }
 
     public class UnityEvent<T0> : ICopyable
@@ -25,7 +31,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToList()) a(arg0); }
-        object ICopyable.Copy() { UnityEvent<T0> e = (UnityEvent<T0>)MemberwiseClone(); e.listeners = listeners.ToList(); return e; }
+        object ICopyable.Copy(Func<object, object> remap) { UnityEvent<T0> e = (UnityEvent<T0>)MemberwiseClone(); e.listeners = listeners.Select(l => UnityEvent.Rebind(l, remap)).ToList(); return e; }
     }
 }
 
