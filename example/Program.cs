@@ -20,8 +20,9 @@ public static class Program
         string line;
         while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
         {
-            if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
+            if (line.Trim().Length == 0) continue;
             Console.WriteLine("> " + line.Trim());
+            if (line.TrimStart().StartsWith("#")) continue;
             if (line.Trim() == "quit") break;
             try { Run(line); }
             catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException) { Console.WriteLine("? " + e.Message); }
