@@ -43,12 +43,12 @@ public abstract class SceneTestBase : IDisposable
     }
 
     /// <summary>A local save with levels 1..maxLevel completed, as the game writes it.</summary>
-    protected void WriteSave(int maxLevel, int coins)
+    protected void WriteSave(int maxLevel, int coins, int playedMinutes = 10)
     {
         Directory.CreateDirectory(dataFolder);
         Dictionary<int, SecureInt> scores = new Dictionary<int, SecureInt>(), stars = new Dictionary<int, SecureInt>();
         for (int level = 1; level <= maxLevel; level++) { scores[level] = new SecureInt(1000); stars[level] = new SecureInt(2); }
-        GameDataV1x0 data = new GameDataV1x0(new SecureInt(maxLevel), new SecureInt(coins), scores, stars, new Dictionary<string, SecureInt>(), 1.5f, 10);
+        GameDataV1x0 data = new GameDataV1x0(new SecureInt(maxLevel), new SecureInt(coins), scores, stars, new Dictionary<string, SecureInt>(), 1.5f, playedMinutes);
         BinaryFormatter formatter = new BinaryFormatter();
         using (FileStream file = File.Create(Path.Combine(dataFolder, "gameData.dat"))) formatter.Serialize(file, data);
         using (FileStream file = File.Create(Path.Combine(dataFolder, "version.dat"))) formatter.Serialize(file, GameDataV1x0.GAME_DATA_VERSION);

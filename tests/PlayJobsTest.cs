@@ -1,0 +1,398 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GooglePlayGames;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The jobs of a level in play, run from the example host.</summary>
+public class PlayJobsTest : SceneTestBase
+{
+    static ShooterManager Shooter { get { return Component<ShooterManager>(); } }
+    static GameObject CurrentBall { get { return (GameObject)typeof(ShooterManager).GetField("currentBall", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Shooter); } }
+    static GameObject NextBall { get { return (GameObject)typeof(ShooterManager).GetField("nextBall", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Shooter); } }
+
+    void TapAt(Vector3 world, int button = 0)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(world);
+        Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1} {2}", (int)p.x, (int)p.y, button));
+    }
+
+    /// <summary>Clears the board as chains do: the first three score as a chain, then all go.</summary>
+    static void ClearBoard()
+    {
+        Component<ScoreManager>().Score(BoardBalls().Take(3).Select(b => new ConnectedBall(1, b.gameObject)).ToList());
+        Kill(BoardBalls());
+    }
+
+    static void Kill(IEnumerable<BallManager> balls)
+    {
+        BallsManager manager = Component<BallsManager>();
+        foreach (BallManager ball in balls.ToList()) manager.kill(ball.gameObject);
+    }
+
+    // a front ball of the current colour with two same-colour neighbours: a shot at it clears 3 or more
+    BallManager FindClearableTarget()
+    {
+        for (int attempt = 0; attempt < 20; attempt++)
+        {
+            BallColour colour = CurrentBall.GetComponent<BallManager>().getBallColour();
+            List<BallManager> balls = BoardBalls();
+            float front = balls.Min(b => b.transform.position.z);
+            BallManager target = balls.FirstOrDefault(b => b.transform.position.z < front + 0.1f
+                && b.getBallColour() == colour && b.getNumberOfConnectedBall() >= 2);
+            if (target != null) return target;
+            GameController.controller.reloadLevel();
+            Run("wait 0.1");
+            if (Shown("TutorialCanvas")) Run("click TutorialClose");
+        }
+        return null;
+    }
+
+    [Fact]
+    public void TheDemoShootsAndClearsWithoutScore()
+    {
+        StartGame();
+        int before = BoardBalls().Count;
+        Run("wait 12");
+        Assert.True(BoardBalls().Count < before);
+        Assert.Equal("0", Component<ScoreManager>().LevelScoreText.text);
+        AssertNoException();
+    }
+
+    [Fact]
+    public void ArrowKeysTurnTheShooterButNeverBackwardsAndSpaceShoots()
+    {
+        StartGame();
+        PlayLevel(1);
+        Run("hold RightArrow 0.1");
+        float yaw = Shooter.transform.localEulerAngles.y;
+        Assert.InRange(yaw, 20f, 89.9f);
+        Run("hold RightArrow 2", "hold LeftArrow 0.05");
+        Assert.True(Shooter.transform.localEulerAngles.y < 90f);
+        GameObject shot = CurrentBall;
+        Run("key Space");
+        Assert.False(shot.GetComponent<BallManager>().isUpcomingBall);
+        Assert.True(shot.GetComponent<Rigidbody>().velocity.magnitude > 10f);
+        AssertNoException();
+    }
+
+    [Fact]
+    public void NoNewShotUntilTheLastBallHasHitSomething()
+    {
+        StartGame();
+        PlayLevel(1);
+        GameObject first = CurrentBall;
+        Run("key Space");
+        GameObject second = CurrentBall;
+        Run("key Space");
+        Assert.True(second.GetComponent<BallManager>().isUpcomingBall);
+        Run("wait 1.5");
+        Assert.True(first.GetComponent<BallManager>().hasCollidedWithOtherBall || !first.activeInHierarchy);
+        Run("key Space");
+        Assert.False(second.GetComponent<BallManager>().isUpcomingBall);
+    }
+
+    [Fact]
+    public void ATapAimsAboveTheBoardAndAChargedChainOfThreeClearsAndScores()
+    {
+        StartGame();
+        PlayLevel(1);
+        BallManager target = FindClearableTarget();
+        Assert.NotNull(target);
+        int before = BoardBalls().Count;
+        TapAt(target.transform.position);
+        Run("wait 2");
+        Assert.False(target.gameObject.activeInHierarchy);
+        Assert.True(BoardBalls().Count <= before - 2);
+        Assert.NotEqual("0", Component<ScoreManager>().LevelScoreText.text);
+        Assert.Contains("[audio] destroy once", Output);
+        AssertNoException();
+    }
+
+    [Fact]
+    public void ARightClickSwapsAndAMiddleClickTogglesChargeOnFourColours()
+    {
+        WriteSave(9, 0);
+        StartGame();
+        PlayLevel(10);
+        GameObject current = CurrentBall, next = NextBall;
+        Run("tap 1 1 1");
+        Assert.Same(next, CurrentBall);
+        Assert.Same(current, NextBall);
+        TapAt(NextBall.transform.position);
+        Assert.Same(current, CurrentBall);
+        Run("tap 1 1 2", "key Space");
+        Assert.False(current.GetComponent<BallManager>().canTriggerScore);
+        AssertNoException();
+    }
+
+    [Fact]
+    public void PowerupKeysSelectSwitchCancelAndOpenTheShopWithoutStock()
+    {
+        WriteSave(7, 0);
+        StartGame();
+        PlayLevel(8);
+        GameObject standard = CurrentBall;
+        Run("key T");
+        Assert.Equal(BallColour.PowerupTwin, CurrentBall.GetComponent<BallManager>().getBallColour());
+        Run("key T");
+        Assert.Same(standard, CurrentBall);
+        Run("key T", "key Space");
+        Assert.Equal(2, GameController.controller.getPowerupCount(BallColour.PowerupTwin).getValue());
+        Assert.Equal("2", TextOf("TwinCount"));
+        GameController.controller.usePowerup(BallColour.PowerupTwin);
+        GameController.controller.usePowerup(BallColour.PowerupTwin);
+        Run("wait 1.5", "key T");
+        Assert.True(Shown("PowerupShop"));
+        Assert.Equal(0f, Time.timeScale);
+        AssertNoException();
+    }
+
+    [Fact]
+    public void ChainSearchPrunesStrayWildcardColoursAndLoneBlasts()
+    {
+        StartGame();
+        PlayLevel(1);
+        BallsManager manager = Component<BallsManager>();
+        int x = 0;
+        System.Func<BallColour, BallManager> ball = colour =>
+            manager.create(new Vector3(-4 + x++, 8, 8), colour, BallColour.Red, BallColour.Blue, false, false).GetComponent<BallManager>();
+        FieldInfo contacts = typeof(BallManager).GetField("BallsInContact", BindingFlags.NonPublic | BindingFlags.Instance);
+        MethodInfo find = typeof(BallManager).GetMethod("FindConnectedBalls", BindingFlags.NonPublic | BindingFlags.Instance);
+        System.Func<BallManager, BallManager[], int> chain = (start, touching) =>
+        {
+            contacts.SetValue(start, touching.Select(b => b.gameObject).ToList());
+            return ((List<ConnectedBall>)find.Invoke(start, null)).Count;
+        };
+        BallManager red = ball(BallColour.Red), red2 = ball(BallColour.Red), red3 = ball(BallColour.Red), bomb = ball(BallColour.PowerupBomb);
+        Assert.Equal(2, chain(red, new[] { red2, bomb }));
+        Assert.Equal(4, chain(red, new[] { red2, red3, bomb }));
+        BallManager twin = ball(BallColour.PowerupTwin), blue = ball(BallColour.Blue), blue2 = ball(BallColour.Blue);
+        Assert.Equal(3, chain(twin, new[] { red2, blue, blue2 }));
+        contacts.SetValue(blue, new List<GameObject> { red.gameObject });
+        contacts.SetValue(red, new List<GameObject> { blue.gameObject });
+        Assert.Equal(1, chain(twin, new[] { blue }));
+    }
+
+    [Fact]
+    public void BallScoresGrowWithTheChainAndQuickChainsAreCombos()
+    {
+        StartGame();
+        PlayLevel(1);
+        ScoreManager score = Component<ScoreManager>();
+        List<ConnectedBall> chain = BoardBalls().Take(5).Select(b => new ConnectedBall(1, b.gameObject)).ToList();
+        score.Score(chain.Take(3).ToList());
+        Assert.Equal("300", score.LevelScoreText.text);
+        score.Score(chain);
+        Assert.Equal("1900", score.LevelScoreText.text);
+        Assert.Contains(Engine.Roots.SelectMany(r => r.GetComponentsInChildren<Text>()), t => t.text.EndsWith("Combo x2"));
+        Run("wait 3.5");
+        score.Score(chain.Take(3).ToList());
+        Assert.Equal("2200", score.LevelScoreText.text);
+    }
+
+    [Fact]
+    public void ClearingTheBoardWinsStarsCoinsAndSavesLocallyAndToTheCloud()
+    {
+        WriteSave(4, 0);
+        StartGame();
+        PlayLevel(5);
+        ClearBoard();
+        Run("wait 3.5");
+        Assert.True(Shown("Winning"));
+        Assert.Equal("Level 5", TextOf("WinningLevel"));
+        Assert.True(Program.Find("Best", 1).GetComponent<Text>().enabled);
+        Assert.True(Program.Find("Star1", 1).activeSelf);
+        Assert.Throws<System.ArgumentException>(() => Program.Find("Star2", 1));
+        Assert.Equal(5, GameController.controller.maxPlayedLevel.getValue());
+        Assert.Contains("[analytics] level.win level=5", Output);
+        Assert.Equal(5, PlayGamesPlatform.Instance.leaderboards["LEADERBOARD_CURRENT_LEVEL_ID"]);
+        Assert.NotEmpty(Directory.GetFiles(Path.Combine(dataFolder, "gpg-saved-games"), "*.dat"));
+        Run("wait 3");
+        Assert.Equal("300", TextOf("WinningScore"));
+        StartGame();
+        Assert.Equal(5, GameController.controller.maxPlayedLevel.getValue());
+        Assert.Equal(1, GameController.controller.getLevelStars(5).getValue());
+        AssertNoException();
+    }
+
+    [Fact]
+    public void StarsAndCoinsComeFromChainTiersPerMinute()
+    {
+        StartGame();
+        PlayLevel(1);
+        MenuManager menu = Component<MenuManager>();
+        menu.completedLevel(new SecureInt(5000), 3, new SecureInt(2), new SecureInt(1), new SecureInt(12), 1.5f, 1);
+        Assert.Equal(5, GameController.controller.coins.getValue());
+        Assert.True(Program.Find("Star3", 1).activeSelf);
+        ScoreManager score = Component<ScoreManager>();
+        typeof(ScoreManager).GetField("secondTierChainCount", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(score, new SecureInt(0));
+        typeof(ScoreManager).GetField("firstTierChainCount", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(score, new SecureInt(1));
+        GameController.controller.reloadLevel();
+        Run("wait 0.1");
+        score = Component<ScoreManager>();
+        typeof(ScoreManager).GetField("firstTierChainCount", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(score, new SecureInt(1));
+        ClearBoard();
+        Run("wait 4");
+        Assert.True(Program.Find("Star2", 1).activeSelf);
+        Assert.Throws<System.ArgumentException>(() => Program.Find("Star3", 1));
+        Assert.Equal(6, GameController.controller.coins.getValue());
+    }
+
+    [Fact]
+    public void AnInterstitialShowsAfterTenLevelsPlayed()
+    {
+        StartGame();
+        PlayLevel(1);
+        for (int i = 0; i < 9; i++) GameController.controller.gameover();
+        GameController.controller.startGame();
+        Assert.DoesNotContain("interstitial unexpected_platform shown", Output);
+        ClearBoard();
+        Run("wait 3.5");
+        Assert.Contains("[ads] interstitial unexpected_platform shown", Output);
+        Assert.Contains("[analytics] ad.interstitial", Output);
+    }
+
+    [Fact]
+    public void ABallStayingInTheWarningAreaEndsTheGameAndLeavingResetsTheCountdown()
+    {
+        StartGame();
+        PlayLevel(1);
+        GameOverDetectionManager zone = Component<GameOverDetectionManager>();
+        BallManager ball = BoardBalls()[0];
+        Vector3 home = ball.transform.position;
+        ball.transform.position = zone.transform.position;
+        Run("wait 1");
+        Assert.True(zone.warningArea.activeSelf);
+        Assert.NotNull(Program.Find("Countdown", 1));
+        ball.transform.position = home;
+        Run("wait 1");
+        Assert.False(zone.warningArea.activeSelf);
+        ball.transform.position = zone.transform.position;
+        Run("wait 4");
+        Assert.False(Shown("GameOver"));
+        Run("wait 2.5");
+        Assert.True(Shown("GameOver"));
+        Assert.Equal("Level 1", TextOf("GameOverLevel"));
+        Assert.Contains("[audio] play gameover", Output);
+        Assert.Contains("[analytics] level.gameover level=1", Output);
+        Run("wait 0.5");
+        Assert.Contains(BoardBalls(), b => b.GetComponent<Rigidbody>().velocity.y > 0);
+        AssertNoException();
+    }
+
+    [Fact]
+    public void TheBackWallCountsDownMovesWhenNothingIsInFrontAndRushesForTheLastColour()
+    {
+        WriteSave(6, 0);
+        StartGame();
+        PlayLevel(7);
+        Slider slider = Program.Find("TimeSlider", 1).GetComponent<Slider>();
+        Transform wall = Component<SmartWallManager>().smartWall.transform;
+        float start = wall.position.z;
+        Run("wait 3");
+        Assert.True(slider.value < 1f);
+        Assert.Equal(start, wall.position.z);
+        Kill(BoardBalls().Where(b => b.transform.position.z > start - 2f));
+        Run("wait 3");
+        Assert.True(wall.position.z < start);
+        float moved = wall.position.z;
+        BallColour last = BoardBalls()[0].getBallColour();
+        Kill(BoardBalls().Where(b => b.getBallColour() != last));
+        Run("wait 3");
+        Assert.True(wall.position.z < moved - 0.5f);
+        AssertNoException();
+    }
+
+    [Fact]
+    public void AfterALevelNextReplayAndMainMenu()
+    {
+        StartGame();
+        PlayLevel(1);
+        ClearBoard();
+        Run("wait 3.5", "click NextLevel", "wait 0.1");
+        Assert.Equal("2", TextOf("LevelNumber"));
+        ClearBoard();
+        Run("wait 3.5", "click Replay", "wait 0.1");
+        Assert.Equal("2", TextOf("LevelNumber"));
+        ClearBoard();
+        Run("wait 3.5", "click MainMenu", "wait 0.1");
+        Assert.True(GameController.controller.demoMode);
+        Assert.True(Shown("MainMenu"));
+        AssertNoException();
+    }
+
+    [Fact]
+    public void TheShopAddsOnlyWhatIsAffordableAndOkPaysAndSaves()
+    {
+        WriteSave(9, 70);
+        StartGame();
+        PlayLevel(10);
+        Run("key T", "click TwinRemove");
+        Assert.Equal("0", TextOf("TwinCount"));
+        Run("click TwinAdd", "click TwinAdd");
+        Assert.Equal("20", TextOf("TotalCost"));
+        Run("click Cancel", "key T");
+        Assert.Equal("0", TextOf("TotalCost"));
+        for (int i = 0; i < 9; i++) Run("click TwinAdd");
+        Assert.Equal("70", TextOf("TotalCost"));
+        Run("click OK");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0, GameController.controller.coins.getValue());
+        Assert.Equal(7, GameController.controller.getPowerupCount(BallColour.PowerupTwin).getValue());
+        StartGame();
+        Assert.Equal(7, GameController.controller.getPowerupCount(BallColour.PowerupTwin).getValue());
+        AssertNoException();
+    }
+
+    [Fact]
+    public void EscapeLeavesTheWinningScreenAndCancelsTheShop()
+    {
+        WriteSave(9, 0);
+        StartGame();
+        PlayLevel(10);
+        Run("key T");
+        Assert.True(Shown("PowerupShop"));
+        Run("key Escape");
+        Assert.False(Shown("PowerupShop"));
+        Assert.Equal(1f, Time.timeScale);
+        ClearBoard();
+        Run("wait 3.5", "key Escape", "wait 0.1");
+        Assert.True(GameController.controller.demoMode);
+        AssertNoException();
+    }
+
+    [Fact]
+    public void TheSaveWithMorePlayedTimeWinsAtStartUp()
+    {
+        StartGame();
+        PlayLevel(1);
+        ClearBoard();
+        Run("wait 3.5");
+        WriteSave(3, 40, 0);
+        StartGame();
+        Assert.Equal(1, GameController.controller.maxPlayedLevel.getValue());
+        WriteSave(3, 40, 10);
+        StartGame();
+        Assert.Equal(3, GameController.controller.maxPlayedLevel.getValue());
+        Assert.Equal(40, GameController.controller.coins.getValue());
+    }
+
+    [Fact]
+    public void TheCameraFollowsTheTiltWhileEnabled()
+    {
+        StartGame();
+        PlayLevel(1);
+        Transform camera = Camera.main.transform;
+        Quaternion origin = camera.rotation;
+        Run("tilt 3 2", "wait 0.2");
+        Assert.NotEqual(origin, camera.rotation);
+        Component<CameraTiltController>().SetCameraTilt(false);
+        Run("wait 0.2");
+        Assert.Equal(origin, camera.rotation);
+    }
+}
