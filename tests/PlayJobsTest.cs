@@ -153,6 +153,83 @@ public class PlayJobsTest : SceneTestBase
     }
 
     [Fact]
+    public void ManyUnchargedShotsOfThreeColoursBringTheChargeTip()
+    {
+        WriteSave(9, 0);
+        StartGame();
+        PlayLevel(10);
+        Run("tap 1 1 2");
+        TutorialManager tutorial = Component<TutorialManager>();
+        for (int shot = 0; shot < 60 && !tutorial.tipCanvas.enabled; shot++)
+        {
+            GameObject ball = CurrentBall;
+            Run("key Space", "wait 0.5");
+            Component<BallsManager>().kill(ball, false);
+        }
+        Assert.True(tutorial.tipCanvas.enabled);
+        Assert.False(GameController.controller.isPlaying());
+        Assert.False(tutorial.tipNeverTogglePanel.activeSelf);
+        Run("click TipOK");
+        Assert.True(GameController.controller.isPlaying());
+        tutorial.showTip();
+        Run("wait 0.5");
+        Assert.True(tutorial.tipNeverTogglePanel.activeSelf);
+        Run("click TipNeverShowAgain", "click TipOK");
+        Assert.Equal(-1, PlayerPrefs.GetInt(PlayerPrefKeys.PLAYER_PREFS_UNCHARGE_WARNING_PROMPT_COUNT_KEY));
+        AssertNoException();
+    }
+
+    [Fact]
+    public void UpcomingBallsOfAColourThatLeftTheBoardAreReplaced()
+    {
+        StartGame();
+        PlayLevel(1);
+        BallColour colour = CurrentBall.GetComponent<BallManager>().getBallColour();
+        Kill(BoardBalls().Where(b => b.getBallColour() == colour));
+        Assert.NotEqual(colour, CurrentBall.GetComponent<BallManager>().getBallColour());
+        Assert.NotEqual(colour, NextBall.GetComponent<BallManager>().getBallColour());
+        AssertNoException();
+    }
+
+    [Fact]
+    public void SpecialBallsAnswerAChargedBallAndBlastsClearOrFlingTheirNeighbours()
+    {
+        StartGame();
+        PlayLevel(1);
+        BallsManager manager = Component<BallsManager>();
+        System.Func<BallColour, float, float, bool, BallManager> place = (colour, x, y, charged) =>
+        {
+            GameObject ball = manager.create(new Vector3(x, y, 8), colour, null, null, charged, false);
+            manager.addBallInPlay(ball);
+            return ball.GetComponent<BallManager>();
+        };
+        BallManager bubble = place(BallColour.SpecialBubble, -3, 8, false);
+        BallManager cloud = place(BallColour.SpecialClouded, 0, 8, false);
+        Run("wait 0.1");
+        place(BallColour.Red, -2.4f, 8, true);
+        place(BallColour.Red, 0.6f, 8, true);
+        Run("wait 0.2");
+        Assert.False(bubble.gameObject.activeInHierarchy);
+        Assert.Contains("[audio] bubble-pop", Output);
+        Assert.False(cloud.gameObject.activeInHierarchy);
+        Assert.Contains(BoardBalls(), b => Vector3.Distance(b.transform.position, new Vector3(0, 8, 8)) < 0.01f && !b.getBallColour().special);
+
+        BallManager bomb = place(BallColour.PowerupBomb, -3, 6, false);
+        BallManager near = place(BallColour.Blue, -2.4f, 6, false);
+        BallManager mine = place(BallColour.SpecialMine, 1, 6, false);
+        BallManager flung = place(BallColour.Blue, 1.6f, 6, false);
+        Run("wait 0.1");
+        manager.kill(new ConnectedBall(1, bomb.gameObject), 3);
+        manager.kill(new ConnectedBall(1, mine.gameObject), 3);
+        Run("wait 0.2");
+        Assert.False(near.gameObject.activeInHierarchy);
+        Assert.True(flung.gameObject.activeInHierarchy);
+        Assert.True(flung.GetComponent<Rigidbody>().velocity.y >= 2f);
+        Assert.Contains("[audio] bomb-small", Output);
+        AssertNoException();
+    }
+
+    [Fact]
     public void ChainSearchPrunesStrayWildcardColoursAndLoneBlasts()
     {
         StartGame();
