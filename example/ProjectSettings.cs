@@ -10,6 +10,6 @@ public static class ProjectSettings
     /// <summary>User layers start at 8, after Unity's built-in ones.</summary>
     public static void Apply()
     {
-        LayerMask.layers = LayerMask.layers.Take(5).Concat(new[] { "UI", "", "" }).Concat(UserLayers).ToArray();
+        LayerMask.layers = LayerMask.layers.Take(6).Concat(new[] { "", "" }).Concat(UserLayers).ToArray();
     }
 }

@@ -71,7 +71,7 @@ namespace UnityEngine
                 {
                     Collider a = live[i], b = live[j];
                     if (!a.Live || !b.Live) continue;
-                    if (a.gameObject == b.gameObject || (a.GetComponent<Rigidbody>() == null && b.GetComponent<Rigidbody>() == null)) continue;
+                    if (a.gameObject == b.gameObject) continue;
                     bool overlap = Overlap(a, b);
                     bool was = touching.Contains((a, b));
                     if (overlap && !was) { touching.Add((a, b)); Tell(a, b, "Enter"); }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using UnityEngine.Audio;
 
@@ -175,16 +176,41 @@ namespace UnityEngine
         public int width, height;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public void ReadPixels(Rect source, int destX, int destY) { }
-        /// <summary>A PNG of the texture's blank pixels.</summary>
+        /// <summary>A PNG of the texture's blank (transparent black) pixels.</summary>
         public byte[] EncodeToPNG()
         {
-            using (MemoryStream ms = new MemoryStream())
+            MemoryStream png = new MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+            MemoryStream header = new MemoryStream();
+            header.Write(BigEndian(width), 0, 4);
+            header.Write(BigEndian(height), 0, 4);
+            header.Write(new byte[] { 8, 6, 0, 0, 0 }, 0, 5); // 8 bits, RGBA
+            Chunk(png, "IHDR", header.ToArray());
+            MemoryStream pixels = new MemoryStream();
+            using (ZLibStream zlib = new ZLibStream(pixels, CompressionLevel.Optimal, true))
             {
-                ms.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-                byte[] size = BitConverter.GetBytes(width).Reverse().Concat(BitConverter.GetBytes(height).Reverse()).ToArray();
-                ms.Write(size, 0, size.Length);
-                return ms.ToArray();
+                byte[] row = new byte[1 + width * 4]; // filter byte 0, then blank pixels
+                for (int y = 0; y < height; y++) zlib.Write(row, 0, row.Length);
             }
+            Chunk(png, "IDAT", pixels.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static byte[] BigEndian(int value) { return new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value }; }
+
+        static void Chunk(Stream png, string type, byte[] data)
+        {
+            byte[] typeAndData = System.Text.Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in typeAndData)
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            png.Write(BigEndian(data.Length), 0, 4);
+            png.Write(typeAndData, 0, typeAndData.Length);
+            png.Write(BigEndian((int)~crc), 0, 4);
         }
     }
 
