@@ -81,14 +81,13 @@ public static class Scenes
         CameraTiltController tilt = mainCamera.AddComponent<CameraTiltController>();
         tilt.tiltAvailable = true;
         GameObject light = Child("MainLight", playField);
-        light.AddComponent<Light>();
         light.AddComponent<Animator>();
 
         GameObject gameOverZone = Child("GameOverZone", playField, new Vector3(-0.4f, 0.5f, -0.7f));
         Trigger(gameOverZone, new Vector3(9, 4, 1.6f));
         GameOverDetectionManager gameOver = gameOverZone.AddComponent<GameOverDetectionManager>();
         gameOver.warningArea = Child("WarningArea", gameOverZone);
-        gameOver.warningArea.AddComponent<MeshRenderer>();
+        gameOver.warningArea.AddComponent<Renderer>();
         gameOver.warningArea.AddComponent<RenderQueue>().queueValue = 3100;
         Ground(playField, new Vector3(-6.5f, 0, 5), new Vector3(3, 12, 34));
         Ground(playField, new Vector3(5.7f, 0, 5), new Vector3(3, 12, 34));
@@ -348,14 +347,14 @@ public static class Scenes
         twinB.AddComponent<GenericTagB>();
         foreach (GameObject half in new[] { twinA, twinB })
         {
-            half.AddComponent<MeshRenderer>();
+            half.AddComponent<Renderer>();
             Particle<ChargingParticle>("Charging", half);
         }
         p.bomb = Ball("PowerupBomb", holder);
         p.rainbow = Ball("PowerupRainbow", holder);
         p.bubble = Ball("SpecialBubble", holder);
         GameObject bubbleSurface = Child("BubbleSurface", p.bubble);
-        bubbleSurface.AddComponent<MeshRenderer>();
+        bubbleSurface.AddComponent<Renderer>();
         bubbleSurface.AddComponent(typeof(BallManager).Assembly.GetType("AnimateTiledTexture")); // internal to the game's scripts
         p.cloud = Ball("SpecialCloud", holder);
         p.earthquake = Ball("SpecialEarthquake", holder);
@@ -416,7 +415,7 @@ public static class Scenes
         SphereCollider trigger = ball.AddComponent<SphereCollider>();
         trigger.radius = 0.34f;
         trigger.isTrigger = true;
-        ball.AddComponent<MeshRenderer>();
+        ball.AddComponent<Renderer>();
         ball.AddComponent<BallManager>();
         ball.AddComponent<BallMaterialManager>();
         Particle<ChargingParticle>("Charging", ball);

@@ -88,7 +88,6 @@ namespace UnityEngine
             return FromBasis(r, u, f);
         }
 
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
         static Quaternion FromBasis(Vector3 c0, Vector3 c1, Vector3 c2)
         {

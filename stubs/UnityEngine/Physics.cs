@@ -45,7 +45,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -127,7 +126,7 @@ namespace UnityEngine
             foreach (Collider c in colliders.Where(c => c.Live && ((1 << c.gameObject.layer) & layerMask) != 0))
             {
                 float t = Distance(ray, c);
-                if (t >= 0 && t < best) { best = t; hitInfo = new RaycastHit { collider = c, point = ray.origin + ray.direction * t, distance = t }; }
+                if (t >= 0 && t < best) { best = t; hitInfo = new RaycastHit { collider = c, point = ray.origin + ray.direction * t }; }
             }
             return hitInfo.collider != null;
         }

@@ -241,13 +241,9 @@ namespace UnityEngine
             set { shared = (Material[])value.Clone(); instances = (Material[])value.Clone(); }
         }
     }
-    public class MeshRenderer : Renderer { }
-
-    public class Light : Behaviour { }
-
     public class Animator : Behaviour
     {
-        Dictionary<string, int> ints = new Dictionary<string, int>();
+        [NonSerialized] Dictionary<string, int> ints = new Dictionary<string, int>();
         [NonSerialized] public List<string> triggers = new List<string>();
         public void SetTrigger(string name) { triggers.Add(name); }
         public void SetInteger(string name, int value) { ints[name] = value; }
@@ -264,7 +260,6 @@ namespace UnityEngine
         public AudioMixerGroup outputAudioMixerGroup;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; Console.WriteLine("[audio] play " + ClipName(clip) + " on " + gameObject.name); }
-        public void Stop() { isPlaying = false; }
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { Console.WriteLine("[audio] " + ClipName(clip) + " once on " + gameObject.name); }
         static string ClipName(AudioClip c) { return c == null ? "(no clip)" : c.name; }
@@ -337,6 +332,5 @@ namespace UnityEngine.Audio
             return true;
         }
 
-        public bool GetFloat(string name, out float value) { return exposed.TryGetValue(name, out value); }
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { foreach (UnityAction a in listeners.ToList()) a(); }
         object ICopyable.Copy(Func<object, object> remap) { UnityEvent e = (UnityEvent)MemberwiseClone(); e.listeners = listeners.Select(l => Rebind(l, remap)).ToList(); return e; }
         internal static T Rebind<T>(T listener, Func<object, object> remap) where T : Delegate
@@ -29,7 +28,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToList()) a(arg0); }
         object ICopyable.Copy(Func<object, object> remap) { UnityEvent<T0> e = (UnityEvent<T0>)MemberwiseClone(); e.listeners = listeners.Select(l => UnityEvent.Rebind(l, remap)).ToList(); return e; }
     }
@@ -40,7 +38,7 @@ namespace UnityEngine.EventSystems
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public class BaseEventData { }
-    public class PointerEventData : BaseEventData { public Vector2 position; }
+    public class PointerEventData : BaseEventData { }
     public class UIBehaviour : MonoBehaviour { public bool IsActive() { return isActiveAndEnabled; } }
 }
 
