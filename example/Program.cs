@@ -113,13 +113,8 @@ public static class Program
         return true;
     }
 
-    static IEnumerable<GameObject> Tree(GameObject go)
-    {
-        if (!go.activeInHierarchy) yield break;
-        yield return go;
-        for (int i = 0; i < go.transform.childCount; i++)
-            foreach (GameObject g in Tree(go.transform.GetChild(i).gameObject)) yield return g;
-    }
+    // the active objects of a tree, depth-first
+    static IEnumerable<GameObject> Tree(GameObject go) { return go.GetComponentsInChildren<Transform>().Select(t => t.gameObject); }
 
     /// <summary>Prints each shown canvas with its texts, buttons, toggles and sliders, then the balls.</summary>
     public static void Show()

@@ -292,26 +292,25 @@ public static class Scenes
         shop.playField = playField;
         shop.powerupCanvas = NewCanvas("PowerupShop", shopObj, true);
         GameObject canvas = shop.powerupCanvas.gameObject;
-        shop.powerup1Panel = Child("TwinPanel", canvas);
-        shop.powerup2Panel = Child("BombPanel", canvas);
-        shop.powerup3Panel = Child("RainbowPanel", canvas);
-        NewButton("TwinInfo", shop.powerup1Panel, shop.displayPowerup1Info);
-        shop.powerup1CountText = NewText("TwinCount", shop.powerup1Panel, "0");
-        shop.powerup1AddButton = NewButton("TwinAdd", shop.powerup1Panel, shop.powerup1Add);
-        NewButton("TwinRemove", shop.powerup1Panel, shop.powerup1Remove);
-        NewButton("BombInfo", shop.powerup2Panel, shop.displayPowerup2Info);
-        shop.powerup2CountText = NewText("BombCount", shop.powerup2Panel, "0");
-        shop.powerup2AddButton = NewButton("BombAdd", shop.powerup2Panel, shop.powerup2Add);
-        NewButton("BombRemove", shop.powerup2Panel, shop.powerup2Remove);
-        NewButton("RainbowInfo", shop.powerup3Panel, shop.displayPowerup3Info);
-        shop.powerup3CountText = NewText("RainbowCount", shop.powerup3Panel, "0");
-        shop.powerup3AddButton = NewButton("RainbowAdd", shop.powerup3Panel, shop.powerup3Add);
-        NewButton("RainbowRemove", shop.powerup3Panel, shop.powerup3Remove);
+        shop.powerup1Panel = ShopPanel("Twin", canvas, shop.displayPowerup1Info, shop.powerup1Add, shop.powerup1Remove, out shop.powerup1CountText, out shop.powerup1AddButton);
+        shop.powerup2Panel = ShopPanel("Bomb", canvas, shop.displayPowerup2Info, shop.powerup2Add, shop.powerup2Remove, out shop.powerup2CountText, out shop.powerup2AddButton);
+        shop.powerup3Panel = ShopPanel("Rainbow", canvas, shop.displayPowerup3Info, shop.powerup3Add, shop.powerup3Remove, out shop.powerup3CountText, out shop.powerup3AddButton);
         shop.powerupInfoText = NewText("PowerupInfo", canvas, "");
         shop.totalCoinText = NewText("TotalCost", canvas, "0");
         NewButton("OK", canvas, shop.okey);
         NewButton("Cancel", canvas, shop.cancel);
         return shop;
+    }
+
+    // a powerup's panel in the shop: info, count, + and -
+    static GameObject ShopPanel(string powerup, GameObject canvas, UnityAction info, UnityAction add, UnityAction remove, out Text count, out Button addButton)
+    {
+        GameObject panel = Child(powerup + "Panel", canvas);
+        NewButton(powerup + "Info", panel, info);
+        count = NewText(powerup + "Count", panel, "0");
+        addButton = NewButton(powerup + "Add", panel, add);
+        NewButton(powerup + "Remove", panel, remove);
+        return panel;
     }
 
     static TutorialManager MakeTutorial()
