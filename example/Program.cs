@@ -116,7 +116,10 @@ public static class Program
     // the active objects of a tree, depth-first
     static IEnumerable<GameObject> Tree(GameObject go) { return go.GetComponentsInChildren<Transform>().Select(t => t.gameObject); }
 
-    /// <summary>Prints each shown canvas with its texts, buttons, toggles and sliders, then the balls.</summary>
+    /// <summary>
+    /// Prints each shown canvas with its texts, buttons, toggles and sliders, then the back wall's
+    /// screen point, the warning area while it is lit, and the balls.
+    /// </summary>
     public static void Show()
     {
         foreach (Canvas canvas in Engine.Roots.SelectMany(r => Tree(r)).Select(g => g.GetComponent<Canvas>()).Where(c => c != null && c.enabled))
@@ -125,8 +128,17 @@ public static class Program
             ShowWidgets(canvas.gameObject, "  ");
         }
         Camera camera = Camera.main;
+        if (camera == null) return;
+        SmartWallManager wall = Engine.Roots.Select(r => r.GetComponentInChildren<SmartWallManager>()).FirstOrDefault(w => w != null);
+        if (wall != null)
+        {
+            Vector3 w = camera.WorldToScreenPoint(wall.smartWall.transform.position);
+            Console.WriteLine("[wall] " + ((int)w.x) + " " + ((int)w.y));
+        }
+        GameOverDetectionManager gameOver = Engine.Roots.Select(r => r.GetComponentInChildren<GameOverDetectionManager>()).FirstOrDefault(g => g != null);
+        if (gameOver != null && gameOver.warningArea.activeSelf) Console.WriteLine("[warning area]");
         List<BallManager> balls = Engine.Roots.SelectMany(r => Tree(r)).Select(g => g.GetComponent<BallManager>()).Where(b => b != null).ToList();
-        if (camera == null || balls.Count == 0) return;
+        if (balls.Count == 0) return;
         Console.WriteLine("[balls] " + balls.Count);
         foreach (BallManager ball in balls)
         {
@@ -150,7 +162,7 @@ public static class Program
             else if (toggle != null) Console.WriteLine(indent + "toggle " + child.name + (toggle.isOn ? " on" : " off"));
             else if (slider != null) Console.WriteLine(indent + "slider " + child.name + " " + slider.value.ToString("0.##", CultureInfo.InvariantCulture));
             else if (image != null && image.enabled && child.transform.childCount == 0) Console.WriteLine(indent + "image " + child.name + (image.color.Equals(Color.yellow) ? " yellow" : ""));
-            else if (text != null && text.enabled && text.text.Length > 0) Console.WriteLine(indent + "text " + child.name + ": " + text.text.Replace(Environment.NewLine, " / "));
+            else if (text != null && text.enabled && text.color.a > 0 && text.text.Length > 0) Console.WriteLine(indent + "text " + child.name + ": " + text.text.Replace(Environment.NewLine, " / "));
             ShowWidgets(child, button != null ? indent + "  " : indent);
         }
     }

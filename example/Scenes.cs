@@ -54,11 +54,11 @@ public static class Scenes
         shooter.ShooterBallSpawnPoint.transform.localPosition = new Vector3(0, 0, 0.7f);
         Child("Guideline", shooterObj).AddComponent<ParticleSystem>();
         shooter.CurrentBallSpawnPoint = Child("CurrentBallSpawnPoint", shooterBase, new Vector3(-0.4f, 0.85f, -2.6f));
-        shooter.NextBallSpawnPoint = Child("NextBallSpawnPoint", shooterBase, new Vector3(0.4f, 0.85f, -3.4f));
-        shooter.TempBallSpawnPoint = Child("TempBallSpawnPoint", shooterBase, new Vector3(-1.2f, 0.85f, -3.4f));
-        shooter.powerup1BallSpawnPoint = Child("Powerup1BallSpawnPoint", shooterBase, new Vector3(1.2f, 0.85f, -3.4f));
-        shooter.powerup2BallSpawnPoint = Child("Powerup2BallSpawnPoint", shooterBase, new Vector3(2.0f, 0.85f, -3.4f));
-        shooter.powerup3BallSpawnPoint = Child("Powerup3BallSpawnPoint", shooterBase, new Vector3(2.8f, 0.85f, -3.4f));
+        shooter.NextBallSpawnPoint = Child("NextBallSpawnPoint", shooterBase, new Vector3(0.2f, 0.85f, -3.4f));
+        shooter.TempBallSpawnPoint = Child("TempBallSpawnPoint", shooterBase, new Vector3(-1.0f, 0.85f, -3.4f));
+        shooter.powerup1BallSpawnPoint = Child("Powerup1BallSpawnPoint", shooterBase, new Vector3(0.9f, 0.85f, -3.4f));
+        shooter.powerup2BallSpawnPoint = Child("Powerup2BallSpawnPoint", shooterBase, new Vector3(1.6f, 0.85f, -3.4f));
+        shooter.powerup3BallSpawnPoint = Child("Powerup3BallSpawnPoint", shooterBase, new Vector3(2.3f, 0.85f, -3.4f));
         shooter.Plane = plane;
 
         GameObject smartWallObj = Child("SmartWall", playField);

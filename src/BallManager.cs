@@ -464,6 +464,7 @@ public class BallManager : MonoBehaviour
                     // A clouded ball takes on the colour of a newly created regular ball and is
                     // then killed.
                     GameObject regBall = getBallsManager().create(gameObject.transform.position, false);
+                    getBallsManager().addBallInPlay(regBall);
                     ballMaterialMgr.setMaterial(getBallColour(), regBall.GetComponent<BallManager>().getBallColour(), null);
                     getBallsManager().kill(gameObject, true);
                 }

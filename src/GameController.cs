@@ -469,6 +469,7 @@ public class GameController : MonoBehaviour
         maxPlayedLevel = data.maxPlayedLevel;
         coins = data.coins;
         pace = data.pace;
+        playedDuration = data.playedDuration;
         levelHighScores.Clear();
         foreach(LevelScore ls in data.levelHighScores)
         {

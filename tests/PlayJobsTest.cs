@@ -194,8 +194,9 @@ public class PlayJobsTest : SceneTestBase
     [Fact]
     public void SpecialBallsAnswerAChargedBallAndBlastsClearOrFlingTheirNeighbours()
     {
+        WriteSave(15, 0);
         StartGame();
-        PlayLevel(1);
+        PlayLevel(16);
         BallsManager manager = Component<BallsManager>();
         System.Func<BallColour, float, float, bool, BallManager> place = (colour, x, y, charged) =>
         {
@@ -212,7 +213,8 @@ public class PlayJobsTest : SceneTestBase
         Assert.False(bubble.gameObject.activeInHierarchy);
         Assert.Contains("[audio] bubble-pop", Output);
         Assert.False(cloud.gameObject.activeInHierarchy);
-        Assert.Contains(BoardBalls(), b => Vector3.Distance(b.transform.position, new Vector3(0, 8, 8)) < 0.01f && !b.getBallColour().special);
+        BallManager revealed = BoardBalls().Single(b => Vector3.Distance(b.transform.position, new Vector3(0, 8, 8)) < 0.01f);
+        Assert.False(revealed.getBallColour().special);
 
         BallManager bomb = place(BallColour.PowerupBomb, -3, 6, false);
         BallManager near = place(BallColour.Blue, -2.4f, 6, false);
@@ -226,6 +228,14 @@ public class PlayJobsTest : SceneTestBase
         Assert.True(flung.gameObject.activeInHierarchy);
         Assert.True(flung.GetComponent<Rigidbody>().velocity.y >= 2f);
         Assert.Contains("[audio] bomb-small", Output);
+
+        // the revealed ball is in play: the level goes on while it stays, and it leaves cleanly
+        Kill(BoardBalls().Where(b => b != revealed));
+        Run("wait 3");
+        Assert.True(GameController.controller.isPlaying());
+        ClearBoard();
+        Run("wait 0.1");
+        Assert.DoesNotContain("Strange thing", Output);
         AssertNoException();
     }
 
@@ -457,6 +467,12 @@ public class PlayJobsTest : SceneTestBase
         StartGame();
         Assert.Equal(3, GameController.controller.maxPlayedLevel.getValue());
         Assert.Equal(40, GameController.controller.coins.getValue());
+        PlayLevel(4);
+        ClearBoard();
+        Run("wait 3.5");
+        StartGame();
+        string lastLoad = Output.Substring(Output.LastIndexOf("GameController.load loading"));
+        Assert.EndsWith("duration=11", lastLoad.Split('\n')[0].Trim());
     }
 
     [Fact]
