@@ -60,6 +60,10 @@ public class AdMobHelper : MonoBehaviour {
         {
             this.bannerView.Destroy();
         }
+        if (this.interstitial != null)
+        {
+            this.interstitial.Destroy();
+        }
     }
 
     private AdRequest buildRequest() {

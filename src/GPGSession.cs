@@ -186,10 +186,12 @@ public class GPGSession
         {
             ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;
             SavedGameMetadataUpdate.Builder updateBuilder = new SavedGameMetadataUpdate.Builder();
+            Texture2D screenShot = getScreenshot();
             updateBuilder = updateBuilder
                 .WithUpdatedDescription("Save game")
                 .WithUpdatedPlayedTime(new System.TimeSpan(0, data.playedDuration, 0))
-                .WithUpdatedPngCoverImage(getScreenshot().EncodeToPNG());
+                .WithUpdatedPngCoverImage(screenShot.EncodeToPNG());
+            UnityEngine.Object.Destroy(screenShot);
 			SavedGameMetadataUpdate updatedMetadata = updateBuilder.Build();
 			savedGameClient.CommitUpdate(metadata, updatedMetadata, convertDataToByteArray(data), onSavedGameWritten);
 
@@ -207,6 +209,7 @@ public class GPGSession
     GameDataV1x0 convertByteArrayToData(byte[] data)
     {
         BinaryFormatter bF = new BinaryFormatter();
+        bF.Binder = new GameDataBinder();
         GameDataV1x0 loadedData = null;
         try
         {
@@ -258,7 +261,7 @@ public class GPGSession
 	Texture2D getScreenshot()
 	{
         Texture2D screenShot = new Texture2D(1024, 700);
-        screenShot.ReadPixels(new Rect(0, 0, Screen.width, Screen.width / 1024 * 700), 0, 0);
+        screenShot.ReadPixels(new Rect(0, 0, Screen.width, Screen.width * 700 / 1024), 0, 0);
         return screenShot;
 	}
 

@@ -450,6 +450,7 @@ public class GameController : MonoBehaviour
         if(File.Exists(Application.persistentDataPath + gameDataFileName) && File.Exists(Application.persistentDataPath + gameVersionFileName))
         {
             BinaryFormatter bF = new BinaryFormatter();
+            bF.Binder = new GameDataBinder();
             FileStream versionFileStream = File.Open(Application.persistentDataPath + gameVersionFileName, FileMode.Open);
             int version = (int)bF.Deserialize(versionFileStream);
             versionFileStream.Close();

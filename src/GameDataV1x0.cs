@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 
 /// <summary>
 /// Save snapshot of player progress. Dictionaries are flattened into lists of pairs in their
@@ -137,5 +138,24 @@ public class StringSecureIntPair
   {
     this.key = key;
     this.value = value;
+  }
+}
+
+/// <summary>
+/// Lets a saved game's stream make only the save's own types, so altered bytes cannot create other
+/// objects.
+/// </summary>
+public class GameDataBinder : SerializationBinder
+{
+  static List<Type> allowedTypes = new List<Type>() { typeof(int), typeof(GameDataV1x0), typeof(SecureInt), typeof(LevelScore), typeof(StringSecureIntPair), typeof(List<LevelScore>), typeof(List<StringSecureIntPair>) };
+
+  public override Type BindToType(string assemblyName, string typeName)
+  {
+    Type type = Type.GetType(typeName + ", " + assemblyName);
+    if (!allowedTypes.Contains(type))
+    {
+      throw new SerializationException("Unexpected type in saved game: " + typeName);
+    }
+    return type;
   }
 }

@@ -42,7 +42,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request) { loaded = true; Console.WriteLine("[ads] interstitial " + adUnitId + " loaded"); }
         public bool IsLoaded() { return loaded; }
         public void Show() { Console.WriteLine("[ads] interstitial " + adUnitId + " shown"); }
-        public void Destroy() { loaded = false; }
+        public void Destroy() { loaded = false; Console.WriteLine("[ads] interstitial " + adUnitId + " destroyed"); }
     }
 
     // types that the plugin fragments in src only name
