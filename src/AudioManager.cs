@@ -49,6 +49,7 @@ public class AudioManager : MonoBehaviour {
     public static string SHOOT_STANDARD_SFX = "shootStandardSFX";
     public static string SHOOT_POWERUP_SFX = "shootPowerupSFX";
     public static string SWAP_BALL_SFX = "swapBallSFX";
+    public static string CHARGE_ON_SFX = "chargeOnSFX";
     public static string CHARGE_OFF_SFX = "chargeOffSFX";
 
     private static float VOL_LOW_RANGE = 0.5F;
@@ -76,6 +77,7 @@ public class AudioManager : MonoBehaviour {
         sfxMap.Add(SHOOT_STANDARD_SFX, shootStandardSFX);
         sfxMap.Add(SHOOT_POWERUP_SFX, shootPowerupSFX);
         sfxMap.Add(SWAP_BALL_SFX, swapBallSFX);
+        sfxMap.Add(CHARGE_ON_SFX, chargeOnSFX);
         sfxMap.Add(CHARGE_OFF_SFX, chargeOffSFX);
     }
 

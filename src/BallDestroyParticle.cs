@@ -81,7 +81,7 @@ public class BallDestroyParticle : MonoBehaviour, IDestroyParticleInterface
                 new GradientColorKey(orange1, 0.3f),
                 new GradientColorKey(orange2, 0.5f),
                 new GradientColorKey(Color.red, 0.6f),
-                new GradientColorKey(Color.yellow, 8.0f)
+                new GradientColorKey(Color.yellow, 0.8f)
           },
           new GradientAlphaKey[] {
                 new GradientAlphaKey(1.0f, 0.3f),
@@ -96,7 +96,7 @@ public class BallDestroyParticle : MonoBehaviour, IDestroyParticleInterface
                 new GradientColorKey(Color.red, 0.3f),
                 new GradientColorKey(Color.yellow, 0.5f),
                 new GradientColorKey(orange2, 0.6f),
-                new GradientColorKey(Color.red, 8.0f)
+                new GradientColorKey(Color.red, 0.8f)
           },
           new GradientAlphaKey[] {
                 new GradientAlphaKey(0.75f, 0.0f),
@@ -122,7 +122,7 @@ public class BallDestroyParticle : MonoBehaviour, IDestroyParticleInterface
                 new GradientColorKey(Color.green, 0.3f),
                 new GradientColorKey(Color.cyan, 0.5f),
                 new GradientColorKey(Color.blue, 0.6f),
-                new GradientColorKey(Color.magenta, 8.0f)
+                new GradientColorKey(Color.magenta, 0.8f)
           },
           new GradientAlphaKey[] {
                 new GradientAlphaKey(1.0f, 0.3f),
@@ -137,7 +137,7 @@ public class BallDestroyParticle : MonoBehaviour, IDestroyParticleInterface
                 new GradientColorKey(Color.cyan, 0.3f),
                 new GradientColorKey(Color.green, 0.5f),
                 new GradientColorKey(Color.yellow, 0.6f),
-                new GradientColorKey(Color.red, 8.0f)
+                new GradientColorKey(Color.red, 0.8f)
           },
           new GradientAlphaKey[] {
                 new GradientAlphaKey(0.75f, 0.0f),

@@ -25,10 +25,9 @@ public class BallManager : MonoBehaviour
     public bool isUpcomingBall { get; set; }
 
     /// <summary>
-    /// Integer division: with a target frame rate of 60, 60/10 is 6 and 1/6 is 0, so the wait is
-    /// zero seconds. That holds for any rate of 20 or more.
+    /// With the target frame rate of 30, 30/10 is 3, so the check runs every third of a second.
     /// </summary>
-    private static WaitForSeconds checkCollisionWait = new WaitForSeconds(1 / (GameController.targetFrameRate / 10));
+    private static WaitForSeconds checkCollisionWait = new WaitForSeconds(1f / (GameController.targetFrameRate / 10));
     private void Awake()
     {
         MyRenderer = GetComponent<Renderer>();
@@ -124,8 +123,7 @@ public class BallManager : MonoBehaviour
     /// <summary>
     /// Scores only when this ball may trigger scoring, still has chain partners and the game is
     /// running. A chain of three or more must be seen on three ticks in a row before it clears, so
-    /// balls that merely brush past do not score. The retry count is never lowered here, so once it
-    /// reaches three, any later chain of three clears at once.
+    /// balls that merely brush past do not score. A tick without such a chain starts the count over.
     /// </summary>
     private void checkConnectedBall()
     {
@@ -150,6 +148,10 @@ public class BallManager : MonoBehaviour
                 {
                     detectionRetry++;
                 }
+            }
+            else
+            {
+                detectionRetry = 0;
             }
         }
     }

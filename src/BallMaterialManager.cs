@@ -102,6 +102,9 @@ public class BallMaterialManager : MonoBehaviour
         Material[] matA = rendA.materials;
         Material[] matB = rendB.materials;
 
+        // Slot 0 takes the asset, so the copy made for it is let go.
+        Destroy(matA[0]);
+        Destroy(matB[0]);
         matA[0] = Resources.Load("Materials/Ball/O" + ballColour1.name, typeof(Material)) as Material;
         matB[0] = Resources.Load("Materials/Ball/O" + ballColour2.name, typeof(Material)) as Material;
 

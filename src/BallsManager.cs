@@ -168,10 +168,11 @@ public class BallsManager : MonoBehaviour {
         }
 
         // Only plain balls go back to the pool; powerup and special balls were instantiated, so
-        // they are just deactivated.
+        // they are destroyed.
         if ( ballManager.getBallColour().powerup || ballManager.getBallColour().special )
         {   
             ballToKill.SetActive(false);
+            Destroy(ballToKill);
         }
         else
         {
@@ -211,9 +212,10 @@ public class BallsManager : MonoBehaviour {
             }
             else
             {
-                // If the list is empty this wraps to 0 with no yield and spins inside one frame
-                // until the game starts playing.
+                // Each pass ends with a wait of a frame, so an empty list or one of inactive balls
+                // does not spin inside one frame.
                 i = 0;
+                yield return null;
             }
         }
     }
@@ -318,11 +320,12 @@ public class BallsManager : MonoBehaviour {
         yield return new WaitForSeconds(destroyParticle.getWaitTime());
         destroyParticle.stop();
 
-        // Special and powerup effects were instantiated, so they are deactivated; plain effects
+        // Special and powerup effects were instantiated, so they are destroyed; plain effects
         // return to their pool.
         if (ballColour.special || ballColour.powerup)
         {
             ball.SetActive(false);
+            Destroy(ball);
         }
         else
         {

@@ -101,6 +101,7 @@ public class BombManager : MonoBehaviour
         destroyParticle.stop();
 
         ball.SetActive(false);
+        Destroy(ball);
     }
 
     public System.Collections.IEnumerator shake()

@@ -3,8 +3,8 @@ using UnityEngine.UI;
 using System.Collections;
 
 /// <summary>
-/// Animates a Text that counts up from 100 to the final number, one digit column at a time,
-/// starting at the hundreds.
+/// Animates a Text that counts up from 100 (plus the final number's last two digits) to the final
+/// number, one digit column at a time, starting at the hundreds. A number below 100 is shown at once.
 /// </summary>
 public class CountingNumberText : MonoBehaviour {
 
@@ -30,8 +30,9 @@ public class CountingNumberText : MonoBehaviour {
 	{
 		// The hundreds column steps 1 to 9 and wraps from 9 back to 1. For example, with a final
 		// number of 500 the text shows 200, 300, 400, 500 and stops.
-		long displayedNumber = 100; 
+		long displayedNumber = this.finalNumber < 100 ? this.finalNumber : 100 + this.finalNumber % 100; 
 		int digit = 3; 
+		this.text.text = displayedNumber.ToString ();
 
 
 		while(displayedNumber != this.finalNumber)

@@ -99,6 +99,7 @@ public class EarthquakeManager : MonoBehaviour {
         destroyParticle.stop();
 
         ball.SetActive(false);
+        Destroy(ball);
     }
 
     public System.Collections.IEnumerator shake()

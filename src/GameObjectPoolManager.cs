@@ -80,7 +80,7 @@ public class GameObjectPoolManager : MonoBehaviour
                     }
                 }
             }
-            if (invalidObj != null)
+            if (!ReferenceEquals(invalidObj, null))
             {
                 pooledObjs.Remove(invalidObj);
             }

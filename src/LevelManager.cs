@@ -169,9 +169,13 @@ public class LevelManager : MonoBehaviour {
 				if (clusterToDisplaceTemporarily == null) {
 					clusterToDisplaceTemporarily = neighbour.generatedBall.Cluster;
 					clusterToDisplaceTemporarily.increment ();
-				} else if (neighbour.generatedBall.Cluster.assignMaster (clusterToDisplaceTemporarily)) {
-					// else, sum the total and update the count on the master cluster
-					clusterToDisplaceTemporarily.increment (neighbour.generatedBall.Cluster.getCount());
+				} else {
+					// else, sum the total and update the count on the master cluster, with the
+					// neighbour's count read before the merge makes it the master's own
+					int neighbourCount = neighbour.generatedBall.Cluster.getCount();
+					if (neighbour.generatedBall.Cluster.assignMaster (clusterToDisplaceTemporarily)) {
+						clusterToDisplaceTemporarily.increment (neighbourCount);
+					}
 				}
 			}
 		}

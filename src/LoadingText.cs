@@ -17,19 +17,18 @@ public class LoadingText : MonoBehaviour {
 	//------METHODS------
 	void Awake()
 	{
-		StartCoroutine (animateText ());
 	}
 
 	void OnEnable()
 	{
-		
+		StartCoroutine (animateText ());
 	}
 
 
 	private IEnumerator animateText()
 	{
-		// Steps through four dot counts every 0.5 s. It is started only in Awake, and OnEnable
-		// does not start it again.
+		// Steps through four dot counts every 0.5 s. It starts each time the text is enabled,
+		// since disabling it stops the coroutine.
 		while (true) {
 			
 			if (count == 0) {

@@ -20,8 +20,7 @@ public class ParticlePauseScreenAnimator : MonoBehaviour
         {
             if (Time.timeScale == 0)
             {
-                // The elapsed time is measured in unscaled real time. On the first paused frame,
-                // lastTime is 0, so t spans the whole session.
+                // The elapsed time is measured in unscaled real time since the last frame.
                 float t = Time.realtimeSinceStartup - lastTime;
                 // With restart false, the simulation advances from the current state instead of
                 // starting again.
@@ -31,6 +30,7 @@ public class ParticlePauseScreenAnimator : MonoBehaviour
             else
             {
                 particleSys.Play();
+                lastTime = Time.realtimeSinceStartup;
             }
         }
     }

@@ -125,11 +125,11 @@ public class ShooterManager : MonoBehaviour {
 					autoShoot ();
 				} else if (Input.GetKeyUp(KeyCode.Space)) {
 					shoot ();
-				} else if (Input.GetKeyUp(KeyCode.B)) {
+				} else if (Input.GetKeyUp(KeyCode.B) && powerup2Ball != null) {
 					handleClickOnPowerup(BallColour.PowerupBomb, powerup2Ball.GetComponent<BallManager>());
-				} else if (Input.GetKeyUp(KeyCode.T)) {
+				} else if (Input.GetKeyUp(KeyCode.T) && powerup1Ball != null) {
 					handleClickOnPowerup(BallColour.PowerupTwin, powerup1Ball.GetComponent<BallManager>());
-				} else if (Input.GetKeyUp(KeyCode.R)) {
+				} else if (Input.GetKeyUp(KeyCode.R) && powerup3Ball != null) {
 					handleClickOnPowerup(BallColour.PowerupRainbow, powerup3Ball.GetComponent<BallManager>());
 				} else if (Input.GetMouseButtonUp (2) && Input.touchCount == 0) {
 					toggleCharge ();
@@ -138,13 +138,13 @@ public class ShooterManager : MonoBehaviour {
 				} else if (Input.GetMouseButtonUp (0)) {
 					handleInput(Input.mousePosition, true);
 				} else {
-					// A finished touch shoots and ends the loop; other touches only aim and
-					// refresh the guideline.
+					// A finished touch shoots and ends the loop; moving and resting touches only aim
+					// and refresh the guideline.
 					foreach(Touch currTouch in Input.touches) {
 						if (currTouch.phase == TouchPhase.Ended) {
 							handleInput(currTouch.position, true);
 							break;
-						} else if (currTouch.phase != TouchPhase.Canceled || currTouch.phase != TouchPhase.Began) {
+						} else if (currTouch.phase != TouchPhase.Canceled && currTouch.phase != TouchPhase.Began) {
 							handleInput (currTouch.position, false);
 							resetAndPlayGuidelineParticle (false);
 						}
@@ -230,19 +230,21 @@ public class ShooterManager : MonoBehaviour {
 			} else if (nextBallMatchingBall != null) {
 				targetBall = nextBallMatchingBall;
 				swapUpcomingBalls(false);
-			} else {
-				// Only reached with no colour match; if no ray hit any ball the set is empty and
-				// there is no target.
+			} else if (hittedBalls.Count > 0) {
+				// Only reached with no colour match; if no ray hit any ball there is no target and
+				// the shot keeps the current aim.
 				BallManager[] arr = new BallManager[hittedBalls.Count];
 				hittedBalls.CopyTo(arr);
 				targetBall = arr [dice.Next (0, hittedBalls.Count)];
 			}
 
-			Vector3 targetPos = new Vector3 (targetBall.gameObject.transform.position.x, targetBall.gameObject.transform.position.y, targetBall.gameObject.transform.position.z);
-			Vector3 targetPosDir = (targetPos - this.transform.position).normalized;
-			Quaternion lookRotation = Quaternion.LookRotation (targetPosDir, Plane.transform.up);
+			if (targetBall != null) {
+				Vector3 targetPos = new Vector3 (targetBall.gameObject.transform.position.x, targetBall.gameObject.transform.position.y, targetBall.gameObject.transform.position.z);
+				Vector3 targetPosDir = (targetPos - this.transform.position).normalized;
+				Quaternion lookRotation = Quaternion.LookRotation (targetPosDir, Plane.transform.up);
 
-			this.transform.rotation = lookRotation;
+				this.transform.rotation = lookRotation;
+			}
 			shoot ();
 		}
 	}
@@ -535,7 +537,7 @@ public class ShooterManager : MonoBehaviour {
 				} else {
 					chargeOn = true;
 					if (!GameController.controller.demoMode) {
-						audioMgr.play (AudioManager.CHARGE_OFF_SFX);
+						audioMgr.play (AudioManager.CHARGE_ON_SFX);
 					}
 					unchargedBallMap.Clear ();
 				}

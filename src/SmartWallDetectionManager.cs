@@ -43,8 +43,10 @@ public class SmartWallDetectionManager : MonoBehaviour {
 		Level level = GameController.controller.getLevel ();
 		while (true) {
 			// Fraction of delay left: with a delay of 60s, 15s in gives 0.75; it goes below 0
-			// after the delay.
-			timeSlider.value = (level.bottomWallActviationDelay - (Time.time - levelStartTime)) / level.bottomWallActviationDelay;
+			// after the delay. Without a delay the wall never moves on time, and the slider stays full.
+			if (level.bottomWallActviationDelay > 0) {
+				timeSlider.value = (level.bottomWallActviationDelay - (Time.time - levelStartTime)) / level.bottomWallActviationDelay;
+			}
 			yield return new WaitForSeconds(0.5f);
 		}
 	}

@@ -40,6 +40,8 @@ public class SmartWallManager : MonoBehaviour
 	//nextWall() - resets the variables
 	private void reset()
 	{
+		// A move still running would carry on beside the next one, so it is stopped.
+		StopAllCoroutines ();
 		wallDoneMoving = false;
 		wallMoving = false;
 

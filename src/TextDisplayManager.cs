@@ -168,9 +168,8 @@ public class TextDisplayManager : MonoBehaviour
 				float newY = text.rectTransform.position.y; 
 
 				if (t >= fadeStart) {
-					// Alpha follows 1 - t. With the fade starting at t 0.9, alpha is 0.1 at that
-					// point.
-					float a = Mathf.Lerp (1, 0, t);
+					// Alpha falls from 1 at fadeStart to 0 at the end of the fade.
+					float a = Mathf.Lerp (1, 0, (t - fadeStart) / (1 - fadeStart));
 					text.color = new Color (text.color.r, text.color.g, text.color.b, a);  
 
 					if (moveSpeed != 0)

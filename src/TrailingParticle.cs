@@ -37,13 +37,13 @@ public class TrailingParticle : MonoBehaviour {
 		// thins out as it ages.
 		gradient1.SetKeys(
 			new GradientColorKey[] { new GradientColorKey(Color.red, 0.0f), new GradientColorKey(Color.yellow, 0.2f), new GradientColorKey(Color.green, 0.3f),
-				new GradientColorKey(Color.cyan, 0.5f), new GradientColorKey(Color.blue, 0.6f), new GradientColorKey(Color.magenta, 8.0f) },
+				new GradientColorKey(Color.cyan, 0.5f), new GradientColorKey(Color.blue, 0.6f), new GradientColorKey(Color.magenta, 0.8f) },
 			new GradientAlphaKey[] { new GradientAlphaKey(1.0f, 0.0f), new GradientAlphaKey(1.0f, 0.5f), new GradientAlphaKey(0.0f, 1.0f) }
 		);
 
 		gradient2.SetKeys(
 			new GradientColorKey[] { new GradientColorKey(Color.magenta, 0.0f), new GradientColorKey(Color.blue, 0.2f), new GradientColorKey(Color.cyan, 0.3f),
-				new GradientColorKey(Color.green, 0.5f), new GradientColorKey(Color.yellow, 0.6f), new GradientColorKey(Color.red, 8.0f) },
+				new GradientColorKey(Color.green, 0.5f), new GradientColorKey(Color.yellow, 0.6f), new GradientColorKey(Color.red, 0.8f) },
 			new GradientAlphaKey[] { new GradientAlphaKey(1.0f, 0.0f), new GradientAlphaKey(1.0f, 0.5f), new GradientAlphaKey(0.0f, 1.0f) }
 		);
 

@@ -163,6 +163,10 @@ public class TutorialManager : MonoBehaviour
 		// The texture is drawn with the existing sprite's rect and pivot, so each tutorial image
 		// must cover that rect.
 		Texture2D texture = Resources.Load("Materials/Tutorial/" + page.imageName, typeof(Texture2D)) as Texture2D;
+		// The sprite made for the last page is let go; the image's own sprite is kept.
+		if (this.screenshot.overrideSprite != this.screenshot.sprite) {
+			Destroy(this.screenshot.overrideSprite);
+		}
 		this.screenshot.overrideSprite = Sprite.Create(texture, this.screenshot.sprite.rect, this.screenshot.sprite.pivot);
 	}
 

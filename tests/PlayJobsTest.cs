@@ -60,6 +60,11 @@ public class PlayJobsTest : SceneTestBase
         Run("wait 12");
         Assert.True(BoardBalls().Count < before);
         Assert.Equal("0", Component<ScoreManager>().LevelScoreText.text);
+        // a ball left behind the shooter, where no ray of the demo's sweep reaches
+        List<BallManager> left = BoardBalls();
+        Kill(left.Skip(1));
+        left[0].transform.position = new Vector3(0, 0, -15);
+        Run("wait 3");
         AssertNoException();
     }
 
@@ -110,6 +115,25 @@ public class PlayJobsTest : SceneTestBase
         Assert.True(BoardBalls().Count <= before - 2);
         Assert.NotEqual("0", Component<ScoreManager>().LevelScoreText.text);
         Assert.Contains("[audio] destroy once", Output);
+        AssertNoException();
+    }
+
+    [Fact]
+    public void AChainMustStayForATickOfAThirdOfASecondThreeTimesBeforeItClears()
+    {
+        StartGame();
+        PlayLevel(1);
+        BallsManager manager = Component<BallsManager>();
+        List<BallManager> chain = new[] { -3f, -2.4f, -1.8f }.Select(x =>
+        {
+            GameObject ball = manager.create(new Vector3(x, 8, 8), BallColour.Red, null, null, true, false);
+            manager.addBallInPlay(ball);
+            return ball.GetComponent<BallManager>();
+        }).ToList();
+        Run("wait 0.5");
+        Assert.All(chain, b => Assert.True(b.gameObject.activeInHierarchy));
+        Run("wait 1");
+        Assert.All(chain, b => Assert.False(b.gameObject.activeInHierarchy));
         AssertNoException();
     }
 
@@ -240,6 +264,22 @@ public class PlayJobsTest : SceneTestBase
     }
 
     [Fact]
+    public void ANewBallJoiningTwoClustersCountsEachBallOnce()
+    {
+        StartGame();
+        PlayLevel(1);
+        LevelManager level = Component<LevelManager>();
+        MethodInfo generate = typeof(LevelManager).GetMethod("generateBalls", BindingFlags.NonPublic | BindingFlags.Instance);
+        for (int i = 0; i < 20; i++)
+        {
+            IEnumerable<LevelManager.GeneratedBall> balls = ((LevelManager.Cell[][][])generate.Invoke(level, null))
+                .SelectMany(layer => layer.SelectMany(row => row)).Select(cell => cell.generatedBall);
+            foreach (var cluster in balls.GroupBy(ball => ball.Cluster.getTrueClusterCountInstance()))
+                Assert.Equal(cluster.Count(), cluster.Key.getCount());
+        }
+    }
+
+    [Fact]
     public void ChainSearchPrunesStrayWildcardColoursAndLoneBlasts()
     {
         StartGame();
@@ -304,6 +344,18 @@ public class PlayJobsTest : SceneTestBase
         StartGame();
         Assert.Equal(5, GameController.controller.maxPlayedLevel.getValue());
         Assert.Equal(1, GameController.controller.getLevelStars(5).getValue());
+        AssertNoException();
+    }
+
+    [Fact]
+    public void ALevelClearedWithoutAChainShowsATotalOfZero()
+    {
+        StartGame();
+        PlayLevel(1);
+        Kill(BoardBalls());
+        Run("wait 3.5");
+        Assert.True(Shown("Winning"));
+        Assert.Equal("0", TextOf("WinningScore"));
         AssertNoException();
     }
 
@@ -393,6 +445,25 @@ public class PlayJobsTest : SceneTestBase
         Run("wait 3");
         Assert.True(wall.position.z < moved - 0.5f);
         AssertNoException();
+    }
+
+    [Fact]
+    public void ANewLevelPlacingOfTheWallStopsTheMoveBeforeTheNextStarts()
+    {
+        StartGame();
+        PlayLevel(1);
+        SmartWallManager manager = Component<SmartWallManager>();
+        Transform wall = manager.smartWall.transform;
+        manager.moveWall(0.3f, true);
+        Run("wait 0.5");
+        float z = wall.localPosition.z;
+        Run("wait 1");
+        float once = z - wall.localPosition.z;
+        manager.moveWall(new Vector3(0, wall.position.y + 0.27f, wall.position.z - 0.505f));
+        manager.moveWall(0.3f, true);
+        z = wall.localPosition.z;
+        Run("wait 1");
+        Assert.InRange(z - wall.localPosition.z, once * 0.8f, once * 1.2f);
     }
 
     [Fact]

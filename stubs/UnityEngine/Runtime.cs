@@ -238,7 +238,7 @@ namespace UnityEngine
                 if (instances == null) instances = shared.Select(m => m == null ? null : new Material(m)).ToArray();
                 return (Material[])instances.Clone();
             }
-            set { shared = (Material[])value.Clone(); instances = (Material[])value.Clone(); }
+            set { shared = (Material[])value.Clone(); instances = null; }
         }
     }
     public class Animator : Behaviour
