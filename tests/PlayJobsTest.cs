@@ -61,6 +61,7 @@ public class PlayJobsTest : SceneTestBase
         Assert.True(BoardBalls().Count < before);
         Assert.Equal("0", Component<ScoreManager>().LevelScoreText.text);
         // a ball left behind the shooter, where no ray of the demo's sweep reaches
+        StartGame();
         List<BallManager> left = BoardBalls();
         Kill(left.Skip(1));
         left[0].transform.position = new Vector3(0, 0, -15);
