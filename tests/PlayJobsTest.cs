@@ -34,6 +34,15 @@ public class PlayJobsTest : SceneTestBase
         foreach (BallManager ball in balls.ToList()) manager.kill(ball.gameObject);
     }
 
+    /// <summary>A ball put in play at (x, y, 8), as the level's own balls are.</summary>
+    static BallManager Place(BallColour colour, float x, float y, bool charged)
+    {
+        BallsManager manager = Component<BallsManager>();
+        GameObject ball = manager.create(new Vector3(x, y, 8), colour, null, null, charged, false);
+        manager.addBallInPlay(ball);
+        return ball.GetComponent<BallManager>();
+    }
+
     // a front ball of the current colour with two same-colour neighbours: a shot at it clears 3 or more
     BallManager FindClearableTarget()
     {
@@ -124,13 +133,7 @@ public class PlayJobsTest : SceneTestBase
     {
         StartGame();
         PlayLevel(1);
-        BallsManager manager = Component<BallsManager>();
-        List<BallManager> chain = new[] { -3f, -2.4f, -1.8f }.Select(x =>
-        {
-            GameObject ball = manager.create(new Vector3(x, 8, 8), BallColour.Red, null, null, true, false);
-            manager.addBallInPlay(ball);
-            return ball.GetComponent<BallManager>();
-        }).ToList();
+        List<BallManager> chain = new[] { -3f, -2.4f, -1.8f }.Select(x => Place(BallColour.Red, x, 8, true)).ToList();
         Run("wait 0.5");
         Assert.All(chain, b => Assert.True(b.gameObject.activeInHierarchy));
         Run("wait 1");
@@ -223,17 +226,11 @@ public class PlayJobsTest : SceneTestBase
         StartGame();
         PlayLevel(16);
         BallsManager manager = Component<BallsManager>();
-        System.Func<BallColour, float, float, bool, BallManager> place = (colour, x, y, charged) =>
-        {
-            GameObject ball = manager.create(new Vector3(x, y, 8), colour, null, null, charged, false);
-            manager.addBallInPlay(ball);
-            return ball.GetComponent<BallManager>();
-        };
-        BallManager bubble = place(BallColour.SpecialBubble, -3, 8, false);
-        BallManager cloud = place(BallColour.SpecialClouded, 0, 8, false);
+        BallManager bubble = Place(BallColour.SpecialBubble, -3, 8, false);
+        BallManager cloud = Place(BallColour.SpecialClouded, 0, 8, false);
         Run("wait 0.1");
-        place(BallColour.Red, -2.4f, 8, true);
-        place(BallColour.Red, 0.6f, 8, true);
+        Place(BallColour.Red, -2.4f, 8, true);
+        Place(BallColour.Red, 0.6f, 8, true);
         Run("wait 0.2");
         Assert.False(bubble.gameObject.activeInHierarchy);
         Assert.Contains("[audio] bubble-pop", Output);
@@ -241,10 +238,10 @@ public class PlayJobsTest : SceneTestBase
         BallManager revealed = BoardBalls().Single(b => Vector3.Distance(b.transform.position, new Vector3(0, 8, 8)) < 0.01f);
         Assert.False(revealed.getBallColour().special);
 
-        BallManager bomb = place(BallColour.PowerupBomb, -3, 6, false);
-        BallManager near = place(BallColour.Blue, -2.4f, 6, false);
-        BallManager mine = place(BallColour.SpecialMine, 1, 6, false);
-        BallManager flung = place(BallColour.Blue, 1.6f, 6, false);
+        BallManager bomb = Place(BallColour.PowerupBomb, -3, 6, false);
+        BallManager near = Place(BallColour.Blue, -2.4f, 6, false);
+        BallManager mine = Place(BallColour.SpecialMine, 1, 6, false);
+        BallManager flung = Place(BallColour.Blue, 1.6f, 6, false);
         Run("wait 0.1");
         manager.kill(new ConnectedBall(1, bomb.gameObject), 3);
         manager.kill(new ConnectedBall(1, mine.gameObject), 3);
