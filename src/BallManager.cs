@@ -12,7 +12,7 @@ public class BallManager : MonoBehaviour
     private PhysicMaterial BallMaterial;
     private Rigidbody MyRigidbody;
 
-    private ChargingParticle chargingParticuleMgr;
+    private ChargingParticle chargingParticleMgr;
     private GrowingParticle growingParticleMgr;
     private TrailingParticle trailingParticleMgr;
     private BallMaterialManager ballMaterialMgr;
@@ -35,7 +35,7 @@ public class BallManager : MonoBehaviour
         BallMaterial = Resources.Load("Materials/Ball", typeof(PhysicMaterial)) as PhysicMaterial;
         MyRigidbody = GetComponent<Rigidbody>();
 
-        chargingParticuleMgr = GetComponentInChildren<ChargingParticle>();
+        chargingParticleMgr = GetComponentInChildren<ChargingParticle>();
         growingParticleMgr = GetComponentInChildren<GrowingParticle>();
         trailingParticleMgr = GetComponentInChildren<TrailingParticle>();
         ballMaterialMgr = GetComponent<BallMaterialManager>();
@@ -72,7 +72,7 @@ public class BallManager : MonoBehaviour
         MyRigidbody.velocity = Vector3.zero;
         MyRigidbody.angularVelocity = Vector3.zero;
 
-        chargingParticuleMgr.stop();
+        chargingParticleMgr.stop();
         growingParticleMgr.stop();
         trailingParticleMgr.stop();
 
@@ -93,8 +93,8 @@ public class BallManager : MonoBehaviour
             // and growing effect always play.
             if (GameController.controller.getLevel().ColoursAllow > 3)
             {
-                chargingParticuleMgr.setup(myMaterial);
-                chargingParticuleMgr.play();
+                chargingParticleMgr.setup(myMaterial);
+                chargingParticleMgr.play();
             }
             ballMaterialMgr.glow(true);
             growingParticleMgr.setup(myMaterial);
@@ -102,7 +102,7 @@ public class BallManager : MonoBehaviour
         }
         else
         {
-            chargingParticuleMgr.stop();
+            chargingParticleMgr.stop();
             // Without overrideSwitch, only the charging particles stop, and the glow and growing
             // effect stay on.
             if (overrideSwitch)
@@ -334,10 +334,10 @@ public class BallManager : MonoBehaviour
                 // Excluded before recursing so the neighbour cannot walk back to this ball.
                 exclusion.Add(ball);
 
-                List<ConnectedBall> neightbouringConnectedBallList = ball.GetComponent<BallManager>().FindConnectedBallsNotInList(exclusion, ballColourCountMap, depth + 1);
-                connectedBallList.AddRange(neightbouringConnectedBallList);
+                List<ConnectedBall> neighbouringConnectedBallList = ball.GetComponent<BallManager>().FindConnectedBallsNotInList(exclusion, ballColourCountMap, depth + 1);
+                connectedBallList.AddRange(neighbouringConnectedBallList);
 
-                foreach (ConnectedBall nBall in neightbouringConnectedBallList)
+                foreach (ConnectedBall nBall in neighbouringConnectedBallList)
                 {
                     exclusion.Add(nBall.GameObject);
                 }

@@ -33,7 +33,7 @@ public class BallsManager : MonoBehaviour {
 
     private Level level;
     private GameObjectPoolManager ballPoolMgr;
-    private GameObjectPoolManager balLDestroyPoolMgr;
+    private GameObjectPoolManager ballDestroyPoolMgr;
     private int coloursAllow = 2; //easy by default
 
     private ShooterManager shooterManager;
@@ -60,10 +60,10 @@ public class BallsManager : MonoBehaviour {
         // Starts with an empty ball pool, so the first balls spawned are created on demand.
         ballPoolMgr.setup(PrefabBall, Balls.transform, 0, 5.0f);
 
-        balLDestroyPoolMgr = gameObject.AddComponent<GameObjectPoolManager>();
+        ballDestroyPoolMgr = gameObject.AddComponent<GameObjectPoolManager>();
         // Pre-warms 20 destroy particles, since a large match can kill many balls in the same
         // frame.
-        balLDestroyPoolMgr.setup(PrefabDestroyParticle, Balls.transform, 20, 1f);
+        ballDestroyPoolMgr.setup(PrefabDestroyParticle, Balls.transform, 20, 1f);
     }
 
     /// <summary>
@@ -296,11 +296,11 @@ public class BallsManager : MonoBehaviour {
         ballDestroy.SetActive(true);
         ballDestroy.transform.SetParent(Balls.transform);
 
-        EarthquakeManager bombManager = ballDestroy.GetComponent<EarthquakeManager>();
+        EarthquakeManager earthquakeManager = ballDestroy.GetComponent<EarthquakeManager>();
 
         EarthquakeParticle destroyParticle = ballDestroy.GetComponentInChildren<EarthquakeParticle>();
         
-        StartCoroutine(bombManager.playAndKillBombDestroy(ballDestroy, destroyParticle, depth, connectedBallsCount, audioMgr));
+        StartCoroutine(earthquakeManager.playAndKillEarthquakeDestroy(ballDestroy, destroyParticle, depth, connectedBallsCount, audioMgr));
     }
 
     /// <summary>
@@ -329,7 +329,7 @@ public class BallsManager : MonoBehaviour {
         }
         else
         {
-            balLDestroyPoolMgr.returnObj(ball);
+            ballDestroyPoolMgr.returnObj(ball);
         }
     }
 
@@ -359,7 +359,7 @@ public class BallsManager : MonoBehaviour {
 
     private GameObject createBallDestroy()
     {
-        GameObject ball = balLDestroyPoolMgr.getObj();
+        GameObject ball = ballDestroyPoolMgr.getObj();
         return ball;
     }
 

@@ -114,7 +114,7 @@ public class BombManager : MonoBehaviour
         // origin.
         while (Time.time < (shakeStart + shakeDuration))
         {
-            plane.transform.position = new Vector3(magic(), magic(), magic());
+            plane.transform.position = new Vector3(shakeOffset(), shakeOffset(), shakeOffset());
 
             yield return new WaitForSeconds(0.1f);
         }
@@ -125,7 +125,7 @@ public class BombManager : MonoBehaviour
     /// <summary>
     /// Returns 0, 0.05 or -0.05, each with equal chance.
     /// </summary>
-    private float magic()
+    private float shakeOffset()
     {
         int number = dice.Next(3);
         float value = 0;

@@ -55,7 +55,7 @@ public class EarthquakeManager : MonoBehaviour {
     }
 
 
-    public System.Collections.IEnumerator playAndKillBombDestroy(GameObject ball, IDestroyParticleInterface destroyParticle, int depth, int connectedBallsCount, AudioManager audioMgr)
+    public System.Collections.IEnumerator playAndKillEarthquakeDestroy(GameObject ball, IDestroyParticleInterface destroyParticle, int depth, int connectedBallsCount, AudioManager audioMgr)
     {
         if (depth > 1)
         {
@@ -110,7 +110,7 @@ public class EarthquakeManager : MonoBehaviour {
 
         while (Time.time < (shakeStart + shakeDuration))
         {
-            plane.transform.position = new Vector3(magic(), magic(), magic());
+            plane.transform.position = new Vector3(shakeOffset(), shakeOffset(), shakeOffset());
 
             yield return new WaitForSeconds(0.1f);
         }
@@ -118,7 +118,7 @@ public class EarthquakeManager : MonoBehaviour {
         plane.transform.position = Vector3.zero;
     }
 
-    private float magic()
+    private float shakeOffset()
     {
         int number = dice.Next(3);
         float value = 0;

@@ -12,9 +12,9 @@ public class GameObjectPoolManager : MonoBehaviour
 
     float minDelayTimeBeforeReuse;
 
-    public void setup(GameObject prefebObj, Transform parentToAttach, int initialSize, float minDelayForReuse)
+    public void setup(GameObject prefabObj, Transform parentToAttach, int initialSize, float minDelayForReuse)
     {
-        prefab = prefebObj;
+        prefab = prefabObj;
         parent = parentToAttach;
         minDelayTimeBeforeReuse = minDelayForReuse;
 

@@ -18,7 +18,7 @@ public class Level
     public int bonusStepPercentage { get; private set; }
     public int bonusLineTimer { get; private set; }
     public int initialLayersToDisplay { get; private set; }
-    public int bottomWallActviationDelay { get; private set; }
+    public int bottomWallActivationDelay { get; private set; }
     public float bottomWallSpeedMultiplier { get; private set; }
     public int percentageChanceOfSpecialBall { get; private set; }
     public BallColour powerupBall { get; private set; }
@@ -34,7 +34,7 @@ public class Level
     /// This constructor is for a level with no predecessor. lastLevel points to this level itself,
     /// so comparisons with the previous level never meet null and find no change.
     /// </summary>
-    public Level(int LevelNumber, int StepsAllow, int ColoursAllow, int LayersAllow, int MaxBallsInCluster, int bonusStepPercentage, int bonusLineTimer, int initialLayersToDisplay, int bottomWallActviationDelay, float bottomWallSpeedMultiplier, int percentageChanceOfSpecialBall, String skyboxName, int bgm)
+    public Level(int LevelNumber, int StepsAllow, int ColoursAllow, int LayersAllow, int MaxBallsInCluster, int bonusStepPercentage, int bonusLineTimer, int initialLayersToDisplay, int bottomWallActivationDelay, float bottomWallSpeedMultiplier, int percentageChanceOfSpecialBall, String skyboxName, int bgm)
     {
         // LevelMenuItem reads lastLevel.ColoursAllow without a null check, so lastLevel must never
         // be null.
@@ -47,7 +47,7 @@ public class Level
         this.bonusStepPercentage = bonusStepPercentage;
         this.bonusLineTimer = bonusLineTimer;
         this.initialLayersToDisplay = initialLayersToDisplay;
-        this.bottomWallActviationDelay = bottomWallActviationDelay;
+        this.bottomWallActivationDelay = bottomWallActivationDelay;
         this.bottomWallSpeedMultiplier = bottomWallSpeedMultiplier;
         this.percentageChanceOfSpecialBall = percentageChanceOfSpecialBall;
         // The menu checks for null here to decide whether a level introduces a powerup or special
@@ -63,7 +63,7 @@ public class Level
     /// This constructor is for a level that follows another. The allow lists are stored by
     /// reference rather than copied, and a null list would make debugStr throw.
     /// </summary>
-    public Level(int LevelNumber, Level lastLevel, int StepsAllow, int ColoursAllow, int LayersAllow, int MaxBallsInCluster, int bonusStepPercentage, int bonusLineTimer, int initialLayersToDisplay, int bottomWallActviationDelay, float bottomWallSpeedMultiplier, int percentageChanceOfSpecialBall, BallColour powerupBall, BallColour specialBall, List<BallColour> powerupAllowList, List<BallColour> specialAllowList, String skyboxName, int bgm)
+    public Level(int LevelNumber, Level lastLevel, int StepsAllow, int ColoursAllow, int LayersAllow, int MaxBallsInCluster, int bonusStepPercentage, int bonusLineTimer, int initialLayersToDisplay, int bottomWallActivationDelay, float bottomWallSpeedMultiplier, int percentageChanceOfSpecialBall, BallColour powerupBall, BallColour specialBall, List<BallColour> powerupAllowList, List<BallColour> specialAllowList, String skyboxName, int bgm)
     {
         this.LevelNumber = LevelNumber;
         this.lastLevel = lastLevel;
@@ -74,7 +74,7 @@ public class Level
         this.bonusStepPercentage = bonusStepPercentage;
         this.bonusLineTimer = bonusLineTimer;
         this.initialLayersToDisplay = initialLayersToDisplay;
-        this.bottomWallActviationDelay = bottomWallActviationDelay;
+        this.bottomWallActivationDelay = bottomWallActivationDelay;
         this.bottomWallSpeedMultiplier = bottomWallSpeedMultiplier;
         this.percentageChanceOfSpecialBall = percentageChanceOfSpecialBall;
         this.powerupBall = powerupBall;
@@ -99,7 +99,7 @@ public class Level
             + bonusStepPercentage + ","
             + bonusLineTimer + ","
             + initialLayersToDisplay + ","
-            + bottomWallActviationDelay + ","
+            + bottomWallActivationDelay + ","
             + bottomWallSpeedMultiplier + ","
             + percentageChanceOfSpecialBall + ","
             + (powerupBall == null? string.Empty : powerupBall.name) + ","

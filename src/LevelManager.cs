@@ -330,7 +330,7 @@ public class LevelManager : MonoBehaviour {
 		int bonusStepPercentage = currentLevel.bonusStepPercentage;
 		int bonusLineTimer = currentLevel.bonusLineTimer;
 		int initialLayersToDisplay = currentLevel.initialLayersToDisplay;
-		int bottomWallActivationDelay = currentLevel.bottomWallActviationDelay;
+		int bottomWallActivationDelay = currentLevel.bottomWallActivationDelay;
 		float bottomWallSpeedMultiplier = currentLevel.bottomWallSpeedMultiplier;
 		int newBonusStepPercentage = 0;
 		int percentageChanceOfSpecialBall = currentLevel.percentageChanceOfSpecialBall;

@@ -55,9 +55,9 @@ public class MainMenuController : MonoBehaviour {
 			GameObject horizontalPanelParent = Instantiate (levelMenuHorizontalPanelPrefab);
 			horizontalPanelParent.transform.SetParent(levelMenuPanel.transform, false);
 			for (int j = 0; j < 5; j++) {
-				GameObject tmpLevelMenuItemPrefab = Instantiate (levelMenuItemPrefab);
-				tmpLevelMenuItemPrefab.transform.SetParent (horizontalPanelParent.transform, false);
-				levelItems.Add (tmpLevelMenuItemPrefab.GetComponent<LevelMenuItem> ());
+				GameObject levelMenuItem = Instantiate (levelMenuItemPrefab);
+				levelMenuItem.transform.SetParent (horizontalPanelParent.transform, false);
+				levelItems.Add (levelMenuItem.GetComponent<LevelMenuItem> ());
 			}
 		}
 	}

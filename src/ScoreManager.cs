@@ -18,7 +18,7 @@ public class ScoreManager : MonoBehaviour {
 	private SecureInt longestChain = new SecureInt();
 	private SecureInt firstTierChainCount = new SecureInt(0);
 	private SecureInt secondTierChainCount = new SecureInt(0);
-	private SecureInt scoreComboMultipler = new SecureInt();
+	private SecureInt scoreComboMultiplier = new SecureInt();
 	private float lastScoreTime;
 	private int scoreSwiftCount;
 	public bool displayIndividualBallScore = true;
@@ -110,15 +110,15 @@ public class ScoreManager : MonoBehaviour {
 				|| (this.scoreSwiftCount > 10 && (Time.time - this.lastScoreTime) < 1))) {// in combo
 				this.scoreSwiftCount++;
 				// The combo multiplier doubles each step: 2nd quick chain x2, 3rd x4, 4th x8.
-				this.scoreComboMultipler = new SecureInt ((long)Math.Pow (2, this.scoreSwiftCount - 1));
+				this.scoreComboMultiplier = new SecureInt ((long)Math.Pow (2, this.scoreSwiftCount - 1));
 			} else {
 				this.scoreSwiftCount = 1;
-				this.scoreComboMultipler = new SecureInt (1);
+				this.scoreComboMultiplier = new SecureInt (1);
 			}
 			this.lastScoreTime = Time.time;
 
 			if (this.scoreSwiftCount > 1) {
-				thisScore.multiple (this.scoreComboMultipler.getValue());
+				thisScore.multiple (this.scoreComboMultiplier.getValue());
 			}
 
 			displayTotalScore(connectedBalls[0], thisScore);
@@ -178,7 +178,7 @@ public class ScoreManager : MonoBehaviour {
 			// not overlap.
 			Vector3 pos = new Vector3 (lastComboMsgPos.x, lastComboMsgPos.y, lastComboMsgPos.z - 0.6f);
 
-			this.textDisplayManager.displayText (pos, score.ToString() + System.Environment.NewLine + "Combo x" + this.scoreComboMultipler.ToString(), 
+			this.textDisplayManager.displayText (pos, score.ToString() + System.Environment.NewLine + "Combo x" + this.scoreComboMultiplier.ToString(), 
 				totalScoreFontSize, ballColour, 0.5f, 0.8f, 1.3f, 0.5f, true, true, false, false);
 		} else {
 			this.textDisplayManager.displayText (connectedBall.Position, score.ToString(), totalScoreFontSize, 

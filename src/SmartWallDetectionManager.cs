@@ -12,7 +12,8 @@ public class SmartWallDetectionManager : MonoBehaviour {
 	public static float delayActivatedWallSpeed = 0.05f;
 	public static float detectionAreaEmptyWallSpeed = 0.3f;
 	/// <summary>
-	/// Unused here.
+	/// Read by BallsManager, which moves the wall at this speed, times the level's multiplier, once
+	/// one colour is left.
 	/// </summary>
 	public static float lastColourWallSpeed = 0.3f;
 	public Slider timeSlider;
@@ -44,8 +45,8 @@ public class SmartWallDetectionManager : MonoBehaviour {
 		while (true) {
 			// Fraction of delay left: with a delay of 60s, 15s in gives 0.75; it goes below 0
 			// after the delay. Without a delay the wall never moves on time, and the slider stays full.
-			if (level.bottomWallActviationDelay > 0) {
-				timeSlider.value = (level.bottomWallActviationDelay - (Time.time - levelStartTime)) / level.bottomWallActviationDelay;
+			if (level.bottomWallActivationDelay > 0) {
+				timeSlider.value = (level.bottomWallActivationDelay - (Time.time - levelStartTime)) / level.bottomWallActivationDelay;
 			}
 			yield return new WaitForSeconds(0.5f);
 		}
@@ -68,8 +69,8 @@ public class SmartWallDetectionManager : MonoBehaviour {
 		Level level = GameController.controller.getLevel ();
 
 		// A delay of zero or less never starts the timed wall move.
-		if (level.bottomWallActviationDelay > 0) {
-			yield return new WaitForSeconds(level.bottomWallActviationDelay);
+		if (level.bottomWallActivationDelay > 0) {
+			yield return new WaitForSeconds(level.bottomWallActivationDelay);
 			smartWallManager.moveWall (delayActivatedWallSpeed * level.bottomWallSpeedMultiplier, true);
 		}
 	}

@@ -37,7 +37,7 @@ public class SmartWallManager : MonoBehaviour
 		wallMoving = false;
 	}
 
-	//nextWall() - resets the variables
+	//reset() - resets the variables
 	private void reset()
 	{
 		// A move still running would carry on beside the next one, so it is stopped.

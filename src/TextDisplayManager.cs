@@ -188,10 +188,10 @@ public class TextDisplayManager : MonoBehaviour
 				{
 					// The horizontal drift flips direction every tenth of t. randomX picks the
 					// direction of the first segment.
-					int blah = (int)Mathf.Floor (t * 10); 
+					int segment = (int)Mathf.Floor (t * 10); 
 					float xDelta = Time.deltaTime * speed * moveSpeed * 20;
 
-					if (blah % 2 != randomX)
+					if (segment % 2 != randomX)
 						xDelta *= -1;
 
 					newX += xDelta; 
