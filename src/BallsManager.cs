@@ -205,7 +205,7 @@ public class BallsManager : MonoBehaviour {
                 if (ball != null && ball.activeInHierarchy)
                 {
                     Rigidbody ri = ball.GetComponent<Rigidbody>();
-                    ri.AddRelativeForce(Vector3.up * (float)dice.Next(10, 25), ForceMode.Impulse);
+                    ri.AddRelativeForce(Vector3.up * dice.Next(10, 25), ForceMode.Impulse);
                     yield return new WaitForEndOfFrame();
                 }
                 i++;
@@ -359,8 +359,7 @@ public class BallsManager : MonoBehaviour {
 
     private GameObject createBallDestroy()
     {
-        GameObject ball = ballDestroyPoolMgr.getObj();
-        return ball;
+        return ballDestroyPoolMgr.getObj();
     }
 
     /** Use colour to decide how complicated this ball is.

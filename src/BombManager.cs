@@ -36,7 +36,7 @@ public class BombManager : MonoBehaviour
             } else
             {
                 Rigidbody otherRigidbody = other.gameObject.GetComponent<Rigidbody>();
-                otherRigidbody.AddRelativeForce(Vector3.up * (float)dice.Next(2, 5), ForceMode.VelocityChange);
+                otherRigidbody.AddRelativeForce(Vector3.up * dice.Next(2, 5), ForceMode.VelocityChange);
             }
 
         }

@@ -67,13 +67,13 @@ public class CameraTiltController : MonoBehaviour
             // An axis is skipped for any frame where its offset would reach 0.9.
             if (Mathf.Abs(speedX * speedMultiplier) < 0.9f)
             {
-                newRotation.z += speedX * speedMultiplier * -1 * 1f;
+                newRotation.z += speedX * speedMultiplier * -1;
             }
 
 
             if (Mathf.Abs(speedY * speedMultiplier) < 0.9f)
             {
-                newRotation.x += speedY * speedMultiplier * 1f;
+                newRotation.x += speedY * speedMultiplier;
             }
 
             gameObject.transform.rotation = newRotation;

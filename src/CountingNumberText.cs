@@ -46,14 +46,14 @@ public class CountingNumberText : MonoBehaviour {
 					if (digit == 1) {
 						displayedNumber -= 9;
 					} else {
-						displayedNumber -= 8 * (long)System.Math.Pow (10d, (double)(digit - 1) );
+						displayedNumber -= 8 * (long)System.Math.Pow (10d, digit - 1);
 					}
 					repeatCount++;
 				} else {
 					if (digit == 1) {
 						displayedNumber += 1;
 					} else {
-						displayedNumber += (long)System.Math.Pow (10d, (double)(digit - 1));
+						displayedNumber += (long)System.Math.Pow (10d, digit - 1);
 					}
 				}
 			}
@@ -62,7 +62,7 @@ public class CountingNumberText : MonoBehaviour {
 			else if(checkDigitMatch ( finalNumber, displayedNumber, digit )){
 				// Once this column matches the final number, one is added to the next higher
 				// column and the wrap count starts over.
-				displayedNumber += (long)System.Math.Pow (10d, (double)(digit));
+				displayedNumber += (long)System.Math.Pow (10d, digit);
 				digit += 1; 
 				repeatCount = 0; 
 			}
@@ -70,7 +70,7 @@ public class CountingNumberText : MonoBehaviour {
 				if (digit == 1) {
 					displayedNumber += 1;
 				} else {
-					displayedNumber += (long)System.Math.Pow (10d, (double)(digit - 1));
+					displayedNumber += (long)System.Math.Pow (10d, digit - 1);
 				}
 			}
 

@@ -105,7 +105,7 @@ public class GameObjectPoolManager : MonoBehaviour
 
     GameObject create()
     {
-        GameObject obj = (GameObject)Instantiate(prefab);
+        GameObject obj = Instantiate(prefab);
         obj.transform.SetParent(parent, false);
         return obj;
     }

@@ -351,7 +351,7 @@ public class LevelManager : MonoBehaviour {
 					maxBallsInCluster = decreaseMaxBallsInCluster(maxBallsInCluster, coloursAllow);
 					// With integer division the rows grow by floor(layers/colours); for example 5
 					// rows with 2 colours gives 7.
-					layersAllow = layersAllow + (int)(Math.Floor((decimal)(layersAllow/coloursAllow)));
+					layersAllow = layersAllow + layersAllow/coloursAllow;
 				} else {
 					// When the cluster limit stayed the same as last level, the last step raised
 					// rows or bonus steps, so the limit is the next thing to lower.
@@ -379,7 +379,7 @@ public class LevelManager : MonoBehaviour {
 								bonusStepPercentage = newBonusStepPercentage;
 							} else {
 								if (coloursAllow <= 4) {
-									layersAllow = layersAllow + (int)(Math.Floor((decimal)(layersAllow/coloursAllow)));
+									layersAllow = layersAllow + layersAllow/coloursAllow;
 								} else {
 									layersAllow = layersAllow + 1;
 								}

@@ -28,7 +28,7 @@ public class PowerupManager : MonoBehaviour {
 			if (powerupCount == null) {
 				ballCanvasPowerupCountText.text = "0";
 			} else {
-				ballCanvasPowerupCountText.text = GameController.controller.getPowerupCount (ballColour).ToString ();
+				ballCanvasPowerupCountText.text = powerupCount.ToString ();
 			}
 		}
 	}

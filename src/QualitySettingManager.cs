@@ -64,7 +64,7 @@ public class QualitySettingManager : MonoBehaviour {
 
 		if (saveBattery) {
 			// 30 caps the frame rate; -1 restores the platform default.
-			Application.targetFrameRate = 30;
+			Application.targetFrameRate = GameController.targetFrameRate;
 		} else {
 			Application.targetFrameRate = -1;
 		}

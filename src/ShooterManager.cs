@@ -239,8 +239,7 @@ public class ShooterManager : MonoBehaviour {
 			}
 
 			if (targetBall != null) {
-				Vector3 targetPos = new Vector3 (targetBall.gameObject.transform.position.x, targetBall.gameObject.transform.position.y, targetBall.gameObject.transform.position.z);
-				Vector3 targetPosDir = (targetPos - this.transform.position).normalized;
+				Vector3 targetPosDir = (targetBall.transform.position - this.transform.position).normalized;
 				Quaternion lookRotation = Quaternion.LookRotation (targetPosDir, Plane.transform.up);
 
 				this.transform.rotation = lookRotation;
