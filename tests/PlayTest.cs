@@ -8,8 +8,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The jobs of a level in play, run from the example host.</summary>
-public class PlayJobsTest : SceneTestBase
+/// <summary>A level in play, run from the example host.</summary>
+public class PlayTest : SceneTestBase
 {
     static ShooterManager Shooter { get { return Component<ShooterManager>(); } }
     static GameObject CurrentBall { get { return (GameObject)typeof(ShooterManager).GetField("currentBall", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Shooter); } }

@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The jobs of the Main scene and the level's menus, run from the example host.</summary>
-public class MenuJobsTest : SceneTestBase
+/// <summary>The Main scene and the level's menus, run from the example host.</summary>
+public class MenuTest : SceneTestBase
 {
     [Fact]
     public void StartUpSignsInShowsLoadingAndPlaysTheDemo()
