@@ -63,7 +63,7 @@ public class QualitySettingManager : MonoBehaviour {
 		}
 
 		if (saveBattery) {
-			// 30 caps the frame rate; -1 restores the platform default.
+			// The game's target rate caps the frame rate; -1 restores the platform default.
 			Application.targetFrameRate = GameController.targetFrameRate;
 		} else {
 			Application.targetFrameRate = -1;
